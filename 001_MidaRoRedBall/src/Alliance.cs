@@ -17,6 +17,11 @@ namespace MidaRo.RedBall
     [Serializable]
     public class Alliance
     {
+        /// <summary>
+        /// Alliance numbers, as AllNum holds them (Hexbrd's PLAYER and COMPETITOR_ALLIANCE).
+        /// </summary>
+        public enum NumType { WESTERN = 1, COMNITERN = 3 };
+
         #region Instance data
         private String mName;			// Alliance name
         private string mDisplayName;    // possibly shortened alliance name

@@ -4,7 +4,6 @@ using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Media;
-using System.Windows.Forms;
 using NLog;
 using NLog.Targets;
 using System.IO;
@@ -113,16 +112,14 @@ namespace MidaRo.RedBall
 			Utility.keyboardStateCurrent = Keyboard.GetState();
 			Utility.keyboardStatePrevious = Utility.keyboardStateCurrent;
 
-			// The native window handle is only used after base.Initialize, once the graphics
+			// The window is only moved after base.Initialize, once the graphics
 			// device has created the window.
 			base.Initialize();
 			logger.Info ("Initialize:2: GameWindow= " + Window.ClientBounds);
 
-			var windowsControl = System.Windows.Forms.Control.FromHandle(Window.Handle);
-
-			// The window is moved through its Windows Forms control to 4,3, near the top-left
-			// corner, so the full-client-size back buffer fits on screen.
-			windowsControl.Location = new System.Drawing.Point(4,3);
+			// The window is moved to 4,3, near the top-left corner, so the full-client-size back
+			// buffer fits on screen.
+			Window.Position = new Point(4,3);
 			
 			logger.Info ("Initialize:3: (After) GameWindow= " + Window.ClientBounds);
 		}

@@ -5,7 +5,6 @@ using System.Collections.Generic; // For List<>
 using System.Linq;
 using System.Xml;
 using System.Xml.Serialization;
-using System.Windows.Forms;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 

@@ -2142,7 +2142,7 @@ namespace MidaRo.RedBall
                     Hex bh = Utility.mHBrd.GetHex(i, j);
                     if (bh != null) {
                         // render only if there is a destination or show all paths is on
-                        if (Utility.mShowMoveCosts || (bh.inPath != Hex.PathColor.INVALID)) {
+                        if (Utility.mShowMoveCosts || (bh.inPath != Hex.PathColor.NONE)) {
                             DrawHex (aSpriteBatch, aViewArea, aMapArea, i, j, logFlag, bh.inPath);
                         }
                     }

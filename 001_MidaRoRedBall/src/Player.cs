@@ -20,7 +20,7 @@ namespace MidaRo.RedBall
 		/// Ordinals matter: IntToSideColor maps ints by position (0 = BLUE, 1 = RED, 7 = INVALID),
 		/// so reordering changes every stored int.
 		/// </summary>
-		public enum SideColor { BLUE, RED, WHITE, GREEN, GRAY, BROWN, YELLOW, INVALID };
+		public enum SideColor { BLUE, RED, WHITE, GREEN, GRAY, BROWN, YELLOW, INVALID, ITALIANS, SERBIANS };
 		public enum AiType { DORMANT, NORMAL };
 
 		public const int DEFT_JUMP_RANGE = 200;

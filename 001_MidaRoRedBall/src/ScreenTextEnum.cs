@@ -8,7 +8,6 @@ using System.Collections.Generic;		// List
 using System.Linq;
 using System.Xml.Serialization;						// Serializer
 using System.IO;					// SReader
-using System.Windows.Forms;
 using NLog;
 
 namespace MidaRo.RedBall

@@ -8,7 +8,6 @@ using System.Xml.Serialization;						// Serializer
 using Microsoft.Xna.Framework;						// Vector2, Color
 using Microsoft.Xna.Framework.Graphics;
 using System.IO;					// SReader
-using System.Windows.Forms;
 using NLog;
 
 namespace MidaRo.RedBall

@@ -8,7 +8,6 @@ using System.Xml.Serialization;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Content;
-using Microsoft.Xna.Framework.Storage;
 
 using MidaRo.QuadaTor;
 using MidaRo.BribeVan;

@@ -53,7 +53,12 @@ namespace MidaRo.QuadaTor
             MAX,
             FULL,       // Everthing sent
             MODERATE,   // Parm1-5, no LOV lists
-            MINIMUM     // Parm1-5
+            MINIMUM,    // Parm1-5
+            UNKNOWN,
+            L1,
+            L2,
+            L3,
+            DROP_MENU_BAR
         }
 
         #endregion attributes

@@ -74,7 +74,7 @@ namespace MidaRo.QuadaTor
             _isNewExecution = true;
             _recycleDay = 0;
 
-            if (Settings.ErrorState != Settings.ERR_STATE.HUM_NOERROR)
+            if (Settings.ErrorState != Settings.ERROR_STATE.NONE)
             {
                 _basePath = @"logs\";
                 _debugLevel = Log.DEBUG_LEVEL.OFF;

@@ -12,7 +12,6 @@ using System.Text;
 using System.Xml;
 using System.Xml.Serialization;
 using NLog;
-using MidaRo.QuadaTor.IdLibrary;
 
 namespace MidaRo.BribeVan
 {

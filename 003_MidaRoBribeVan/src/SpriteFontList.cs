@@ -9,14 +9,12 @@ using System.Text;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Content;
-using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Media;
 
 using NLog;
 
-using CynoLia;
 
 namespace MidaRo.BribeVan {
   /// <summary>
@@ -467,7 +465,7 @@ namespace MidaRo.BribeVan {
     /// </summary>
     public SpriteFont GetConsolasBoldFont(int aSize) {
       ScreenDimensions.ScreenSize lSize = ScreenDimensions.GetScreenSize();
-      if (lSize == ScreenDimensions.ScreenSize.SM) {
+      if (lSize == ScreenDimensions.ScreenSize.SML) {
         aSize = aSize - 2;
       }
       else if (lSize == ScreenDimensions.ScreenSize.LAP) {
@@ -504,7 +502,7 @@ namespace MidaRo.BribeVan {
     /// </summary>
     public SpriteFont GetArialBoldFont(int aSize) {
       ScreenDimensions.ScreenSize lSize = ScreenDimensions.GetScreenSize();
-      if (lSize == ScreenDimensions.ScreenSize.SM) {
+      if (lSize == ScreenDimensions.ScreenSize.SML) {
         aSize = aSize - 2;
       }
       else if (lSize == ScreenDimensions.ScreenSize.LAP) {
