@@ -143,14 +143,14 @@ namespace MidaRo.RedBall
 
 			// help.xml is read against the already-loaded fonts and textures. This method must
 			// therefore run after InitImages and the font setup in LoadContent.
-			if (!Utility.mHelpList.ReadFile ("XML\\help.xml", Utility.mFontList, Utility.mTextureList)) {
+			if (!Utility.mHelpList.ReadFile ("XML/help.xml", Utility.mFontList, Utility.mTextureList)) {
 				logger.Error ("ReadListsFromXml: Read help.xml failed, returning false");
 				return false;
 			}
 			
 			Utility.mPtList = new PixelTerrainList();
 			
-			if (!Utility.mPtList.ReadFile ("XML\\terraindefs.xml")) {
+			if (!Utility.mPtList.ReadFile ("XML/terraindefs.xml")) {
 				logger.Info("ReadListsFromXml: Read terraindefs.xml failed, returning false");
 				return false;
 			}
@@ -348,6 +348,7 @@ namespace MidaRo.RedBall
 			// The menu bar is built before the definition files are read, so it exists for drawing
 			// even if reading fails and Exit is pending.
 			LoadMenuBar ();
+			Utility.mIntroScreen.EnterScreen ();
 			
 			// A missing or bad definition file stops the game. Exit takes effect at the end of the
 			// current frame, not immediately.
@@ -371,7 +372,7 @@ namespace MidaRo.RedBall
 			AddTexture (Utility.mTextureList, "error", ref defaultTx);
 			// Each .xnb file is added under its stripped file name, so a texture's lookup name is
 			// its file name. The "error" file is found again here and added a second time.
-			foreach (string fn in Directory.GetFiles(".\\Content\\Textures", "*.xnb"))
+			foreach (string fn in Directory.GetFiles("./Content/Textures", "*.xnb"))
 			{
 				string 		nameS = Utility.StripFrontBack(fn);
 				logger.Debug ("InitImages: AddImages(" + nameS + ")");

@@ -253,7 +253,7 @@ namespace MidaRo.RedBall {
             int i;
             // Relative to the working directory. If the folder is missing, Directory.GetFiles
             // throws; nothing in this method catches that.
-            string[] filepaths = Directory.GetFiles(".\\Scenarios", "*.sav");
+            string[] filepaths = Directory.GetFiles("./Scenarios", "*.sav");
             for (i = 0; i < filepaths.Length; i++) {
                 DateTime aTime = File.GetLastWriteTime(filepaths[i]);
                 // The item text is "yyyy-MM-dd HH:mm --- name". Load and save recover the file
@@ -405,7 +405,7 @@ namespace MidaRo.RedBall {
                 aFilename        = aDesc.Substring(aIdx) + ".sav";
 
                 Scenario aScenario = new Scenario();
-                if (!aScenario.ReadFile(@".\Scenarios\" + aFilename)) {
+                if (!aScenario.ReadFile("./Scenarios/" + aFilename)) {
                     logger.Error("LoadScenarioFromFile: Failed to read '" + aFilename + "'");
                     mStatusBar.SetText("Unable to read saved game '" + aFilename + "'", Color.Red);
                     return false;
@@ -457,7 +457,7 @@ namespace MidaRo.RedBall {
                 Utility.SaveToScenario(aCur.Parameters, aCur.EventListValue, aScenario);
 
                 logger.Info("SaveScenarioToFile: new filename='" + aFilename + "'");
-                if (!aScenario.WriteFile(@".\Scenarios\" + aFilename)) {
+                if (!aScenario.WriteFile("./Scenarios/" + aFilename)) {
                     logger.Error("SaveScenarioToFile: Failed to write '" + aFilename + "'");
                     mStatusBar.SetText("Unable to write saved game '" + aFilename + "'", Color.Red);
                     return false;

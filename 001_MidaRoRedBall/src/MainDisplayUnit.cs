@@ -1652,7 +1652,7 @@ namespace MidaRo.RedBall
 				spriteY--;
 			}
 			mSprite = new GmMultiSprite(new Vector2(spriteX, spriteY), true, Utility.mTextureList.GetTexture2D(baseName),
-				baseName + ".png", "XML\\" + baseName + ".xml");
+				baseName + ".png", "XML/" + baseName + ".xml");
 			List<Color> fromColors;
 			List<Color> toColors;
 			// Colors are remapped by side and assault status, so the sprite must be regenerated

@@ -188,7 +188,7 @@ namespace MidaRo.RedBall
          Utility.mScenarioList.Reset();
 
          // The list of scenarios are in the Scenarios folder with .sce file extensions
-         string[] files = Directory.GetFiles(".\\Scenarios", "*.sce");
+         string[] files = Directory.GetFiles("./Scenarios", "*.sce");
          for (int x = 0; x < files.Length; x++)
          {
             Scenario aSc = new Scenario();

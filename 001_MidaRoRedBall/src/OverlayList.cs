@@ -574,7 +574,7 @@ public class OverlayList
           {
           GmMultiSprite gms = new GmMultiSprite(mdu.DispPos, true, 
                       Utility.mTextureList.GetTexture2D(markerName), 
-                      markerName + ".png", "XML\\" + markerName + ".xml");
+                      markerName + ".png", "XML/" + markerName + ".xml");
           OverlayItem oi;
           int ss = Utility.mScenarioList.GetCurScenario().Parameters.SmallThreshold;
           // Each marker's sheet index comes from FindUnitIcon using the current zoom and that
@@ -587,7 +587,7 @@ public class OverlayList
           AddItem(oi);
           gms = new GmMultiSprite(targ.DispPos, true, 
                       Utility.mTextureList.GetTexture2D(markerName),
-                      markerName + ".png", "XML\\" + markerName + ".xml");
+                      markerName + ".png", "XML/" + markerName + ".xml");
 
           idx = MainDisplayUnit.FindUnitIcon(gms.Sheet, Utility.GetZoom(), targ.CheckDisplaySmaller(ss));
           gms.ChangeSheetIdx(idx);
@@ -599,7 +599,7 @@ public class OverlayList
           // Midpoint example: unit at (100,40) and target at (160,80) put the strip at (130,60).
           gms = new GmMultiSprite(new Vector2(mdu.DispPos.X + xDiff / 2, mdu.DispPos.Y + yDiff / 2), true, 
                       Utility.mTextureList.GetTexture2D(lineName),
-                      lineName + ".png", "XML\\" + lineName + ".xml");
+                      lineName + ".png", "XML/" + lineName + ".xml");
 
           // The strip passes false here instead of a unit's result.
           idx = MainDisplayUnit.FindUnitIcon(gms.Sheet, Utility.GetZoom(), false);

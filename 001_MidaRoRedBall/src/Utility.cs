@@ -1127,12 +1127,12 @@ namespace MidaRo.RedBall
 			return "";
 		}
 		/// <summary>
-		/// Keeps the last backslash-separated part up to its first dot. Example: "maps\west.v2.xml"
-		/// gives "west".
+		/// Keeps the last part after a backslash or slash, up to its first dot. Example:
+		/// "maps\west.v2.xml" gives "west".
 		/// </summary>
 		public static string StripFrontBack(String aInput)
 		{
-			String[] words = aInput.Split(new Char[] { '\\' });
+			String[] words = aInput.Split(new Char[] { '\\', '/' });
 			String[] words2 = words[words.Length - 1].Split(new Char[] { '.' });
 			return words2[0];
 		}

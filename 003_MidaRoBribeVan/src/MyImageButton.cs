@@ -63,14 +63,14 @@ namespace MidaRo.BribeVan
         }
         /// <summary>
         /// Reset runs first, so the highlight flag is always cleared; the sheet name gets the
-        /// "XML\\" folder prefix only when passed to the sprite, and SheetName keeps the bare name.
+        /// "XML/" folder prefix only when passed to the sprite, and SheetName keeps the bare name.
         /// </summary>
         public void Set(string aName, Vector2 aLoc, Texture2D aImage, string aSheetName)
         {
             Reset();
             mLoc = aLoc;
             mSheetName = aSheetName;
-            mImSprite = new MidaRo.QuadaTor.GmMultiSprite(mLoc, false, aImage, "XML\\" + aSheetName);
+            mImSprite = new MidaRo.QuadaTor.GmMultiSprite(mLoc, false, aImage, "XML/" + aSheetName);
             // The screen area is taken from the sprite after it is built, so the hit area matches
             // the image size at aLoc.
             Set(aName, mImSprite.ScreenArea);
