@@ -11,23 +11,33 @@ namespace MidaRo.Tests
 	/// <summary>
 	/// Starts the real Game1 for one frame (Initialize and LoadContent) in the output folder, and
 	/// plays the mouse through the same calls as Game1.GetInput, with the state set by the test.
+	/// One game serves the whole run, as one process runs one game; each test starts from a fresh
+	/// LoadContent, which rebuilds every screen and puts the game back on the intro screen.
 	/// </summary>
 	public class GameHarness : IDisposable
 	{
 		public Game1 Game;
-		private static readonly MethodInfo sClick = typeof(Game1).GetMethod("HandleMouseClick",
+		private static Game1 sGame;
+		private static readonly MethodInfo sLoadContent = typeof(Game1).GetMethod("LoadContent",
 			BindingFlags.NonPublic | BindingFlags.Instance);
 
 		public GameHarness()
 		{
 			Environment.CurrentDirectory = AppContext.BaseDirectory;
-			Game = new Game1();
-			Game.RunOneFrame();
+			if (sGame == null)
+			{
+				sGame = new Game1();
+				sGame.RunOneFrame();
+			}
+			else
+			{
+				sLoadContent.Invoke(sGame, null);
+			}
+			Game = sGame;
 		}
 
 		public void Dispose()
 		{
-			Game.Dispose();
 		}
 
 		/// <summary>Moves the mouse to x,y; with a press state other than NONE, clicks there.</summary>
@@ -43,8 +53,14 @@ namespace MidaRo.Tests
 			}
 			if (aMps != Utility.MousePressState.NONE)
 			{
-				sClick.Invoke(Game, new object[] { aMps });
+				Call("HandleMouseClick", aMps);
 			}
+		}
+
+		/// <summary>Calls one of Game1's private input handlers, as its Update does.</summary>
+		public void Call(string aMethod, params object[] aArgs)
+		{
+			typeof(Game1).GetMethod(aMethod, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(Game, aArgs);
 		}
 
 		public void Click(int x, int y)
@@ -76,25 +92,57 @@ namespace MidaRo.Tests
 			throw new ArgumentException("no menu command " + aCommand);
 		}
 
-		/// <summary>The first point, scanning down column x, that the screen reports as aSurface.</summary>
-		public Point Find(BaseScreen aScreen, string aSurface, int x, int aFromY = 0)
+		/// <summary>The first point, scanning the client area, that the screen reports as aSurface (and row aIndex).</summary>
+		public Point Find(BaseScreen aScreen, string aSurface, int aIndex = int.MinValue)
 		{
-			for (int y = aFromY; y < ScreenDimensions.mClientHeight; y += 2)
+			for (int y = 0; y < ScreenDimensions.mClientHeight; y += 3)
 			{
-				SurfaceItem area = aScreen.GetMouseArea(new MouseState(x, y, 0, ButtonState.Released,
-					ButtonState.Released, ButtonState.Released, ButtonState.Released, ButtonState.Released), out int nx, out int ny);
-				if (area != null && area.NameValue == aSurface)
+				for (int x = 0; x < ScreenDimensions.mClientWidth; x += 3)
 				{
-					return new Point(x, y);
+					SurfaceItem area = aScreen.GetMouseArea(new MouseState(x, y, 0, ButtonState.Released,
+						ButtonState.Released, ButtonState.Released, ButtonState.Released, ButtonState.Released), out int nx, out int ny);
+					if (area != null && area.NameValue == aSurface && (aIndex == int.MinValue || nx == aIndex))
+					{
+						return new Point(x, y);
+					}
 				}
 			}
-			throw new ArgumentException("no " + aSurface + " in column " + x);
+			throw new ArgumentException("no " + aSurface + " " + aIndex);
+		}
+
+		/// <summary>Where unit aName is drawn on the map.</summary>
+		public static Point At(string aName)
+		{
+			Vector2 v = Utility.BoardToScreenPosCentered(Utility.mMduList.GetUnitName(aName).CurrentRC);
+			return new Point((int)v.X, (int)v.Y);
+		}
+
+		/// <summary>File > New Scenario, tick the scenario titled aTitle, Start, and OK on the turn report.</summary>
+		public void StartScenario(string aTitle)
+		{
+			Menu("newscen");
+			int row = Utility.mScenarioList.TheList.FindIndex(sc => sc.Parameters.Title == aTitle);
+			Click(Find(Utility.mNewScenarioScreen, "choosescenario", row));
+			Click(Find(Utility.mNewScenarioScreen, "startbutton"));
+			Game.RunOneFrame();
+			Click(Find(Utility.mMessageScreen, "startbutton"));
+			Game.RunOneFrame();
+		}
+
+		public static T Field<T>(object aObject, string aName)
+		{
+			Type t = aObject.GetType();
+			FieldInfo f = null;
+			for (; f == null; t = t.BaseType)
+			{
+				f = t.GetField(aName, BindingFlags.NonPublic | BindingFlags.Instance);
+			}
+			return (T)f.GetValue(aObject);
 		}
 
 		public static string TitleOf(BaseScreen aScreen)
 		{
-			FieldInfo f = typeof(BaseScreen).GetField("mTitle", BindingFlags.NonPublic | BindingFlags.Instance);
-			return ((Title)f.GetValue(aScreen)).TitleString;
+			return Field<Title>(aScreen, "mTitle").TitleString;
 		}
 	}
 }

@@ -63,9 +63,9 @@ namespace MidaRo.Tests
 			mH.Menu("instruc");
 			Assert.Equal(Utility.GameScreen.INSTRUC, Utility.mCurrentScreen);
 			Assert.Equal("Instructions", GameHarness.TitleOf(Utility.mInstrucScreen));
-			mH.Click(mH.Find(Utility.mInstrucScreen, InstrucScreen.LINKS_SURFACE, 120));
+			mH.Click(mH.Find(Utility.mInstrucScreen, InstrucScreen.LINKS_SURFACE));
 			Assert.Equal("Depots and convoys", GameHarness.TitleOf(Utility.mInstrucScreen));
-			mH.Click(mH.Find(Utility.mInstrucScreen, InstrucScreen.LINKS_SURFACE, 120));
+			mH.Click(mH.Find(Utility.mInstrucScreen, InstrucScreen.LINKS_SURFACE));
 			Assert.Equal("Instructions", GameHarness.TitleOf(Utility.mInstrucScreen));
 		}
 

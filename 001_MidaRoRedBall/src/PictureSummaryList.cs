@@ -38,6 +38,7 @@ namespace MidaRo.RedBall
     }
 
     private Texture2D mImage;
+    [XmlIgnore]
     public Texture2D ImageValue
     {
       get { return mImage; }
