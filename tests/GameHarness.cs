@@ -73,12 +73,17 @@ namespace MidaRo.Tests
 			Click(aPoint.X, aPoint.Y);
 		}
 
-		/// <summary>Opens the drop-down that holds aCommand, as a hover on its header, and clicks it.</summary>
+		/// <summary>Clicks the menu command: a header, or an item after a hover on its header opens its list.</summary>
 		public void Menu(string aCommand)
 		{
 			for (int i = 0; i < Utility.mMenuBar.GetCount(); i++)
 			{
 				DropMenuList list = Utility.mMenuBar.GetItem(i);
+				if (list.Header.Command == aCommand)
+				{
+					Click(list.Header.Rect.Center);
+					return;
+				}
 				for (int j = 0; j < list.GetCount(); j++)
 				{
 					if (list.GetItem(j).Command == aCommand)
@@ -95,18 +100,23 @@ namespace MidaRo.Tests
 		/// <summary>The first point, scanning the client area, that the screen reports as aSurface (and row aIndex).</summary>
 		public Point Find(BaseScreen aScreen, string aSurface, int aIndex = int.MinValue)
 		{
+			MouseState live = Utility.mouseStateCurrent;
 			for (int y = 0; y < ScreenDimensions.mClientHeight; y += 3)
 			{
 				for (int x = 0; x < ScreenDimensions.mClientWidth; x += 3)
 				{
-					SurfaceItem area = aScreen.GetMouseArea(new MouseState(x, y, 0, ButtonState.Released,
-						ButtonState.Released, ButtonState.Released, ButtonState.Released, ButtonState.Released), out int nx, out int ny);
+					// the main screen reads the map area from the live state
+					Utility.mouseStateCurrent = new MouseState(x, y, 0, ButtonState.Released,
+						ButtonState.Released, ButtonState.Released, ButtonState.Released, ButtonState.Released);
+					SurfaceItem area = aScreen.GetMouseArea(Utility.mouseStateCurrent, out int nx, out int ny);
 					if (area != null && area.NameValue == aSurface && (aIndex == int.MinValue || nx == aIndex))
 					{
+						Utility.mouseStateCurrent = live;
 						return new Point(x, y);
 					}
 				}
 			}
+			Utility.mouseStateCurrent = live;
 			throw new ArgumentException("no " + aSurface + " " + aIndex);
 		}
 
@@ -118,15 +128,41 @@ namespace MidaRo.Tests
 		}
 
 		/// <summary>File > New Scenario, tick the scenario titled aTitle, Start, and OK on the turn report.</summary>
-		public void StartScenario(string aTitle)
+		public void StartScenario(string aTitle, bool aPastReport = true)
 		{
 			Menu("newscen");
 			int row = Utility.mScenarioList.TheList.FindIndex(sc => sc.Parameters.Title == aTitle);
 			Click(Find(Utility.mNewScenarioScreen, "choosescenario", row));
 			Click(Find(Utility.mNewScenarioScreen, "startbutton"));
 			Game.RunOneFrame();
-			Click(Find(Utility.mMessageScreen, "startbutton"));
-			Game.RunOneFrame();
+			if (aPastReport)
+			{
+				Click(Find(Utility.mMessageScreen, "startbutton"));
+				Game.RunOneFrame();
+			}
+		}
+
+		/// <summary>Runs frames until aDone holds or aSeconds pass; returns aDone.</summary>
+		public bool RunUntil(Func<bool> aDone, int aSeconds = 90)
+		{
+			DateTime end = DateTime.Now.AddSeconds(aSeconds);
+			while (!aDone() && DateTime.Now < end)
+			{
+				Game.RunOneFrame();
+			}
+			return aDone();
+		}
+
+		/// <summary>Selects aFrom, right-clicks aTo as the destination and presses Orders in the sidebar.</summary>
+		public void Orders(string aFrom, string aTo)
+		{
+			MainDisplayUnit from = Utility.mMduList.GetUnitName(aFrom);
+			if (Utility.mMduList.CurIdx < 0 || Utility.mMduList.GetItem(Utility.mMduList.CurIdx) != from)
+			{
+				Click(At(aFrom));
+			}
+			Mouse(At(aTo).X, At(aTo).Y, Utility.MousePressState.RIGHT_DOWN);
+			Click(Find(Utility.mMainScreen, MainScreen.IDENTUNIT_SURFACE, IdentUnitSidebar.B_ORDERS));
 		}
 
 		public static T Field<T>(object aObject, string aName)

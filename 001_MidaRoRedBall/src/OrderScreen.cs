@@ -769,7 +769,7 @@ namespace MidaRo.RedBall
 				case "aforwbutton":
 					mCommodityList.HandleMouseClick( aCurrentArea, aCurrentX, aCurrentY );
 					break;
-				case "textbox1":
+				case CommodityLine.TRANSFER_SURFACE:
 					mCommodityList.HandleMouseClick( aCurrentArea, aCurrentX, aCurrentY );
 					break;
 				case "abortdeliverybutton":

@@ -177,7 +177,7 @@ namespace MidaRo.RedBall.Support
 			lPictureItem = mConvoyPicSumL.TheListValue.Find( x => x.RightStrValue == "supplies destroyed" );
 			SuppliesDestroyed = ( lPictureItem == null ? 0 : lPictureItem.AmountValue );
 			
-			lPictureItem = mConvoyPicSumL.TheListValue.Find( x => x.RightStrValue == "accidents" );
+			lPictureItem = mConvoyPicSumL.TheListValue.Find( x => x.RightStrValue == "accidents" || x.RightStrValue == "accident" );
 			Accidents = ( lPictureItem == null ? 0 : lPictureItem.AmountValue );
 			
 			lPictureItem = mConvoyPicSumL.TheListValue.Find( x => x.RightStrValue == "under repair" );
