@@ -14,7 +14,7 @@ namespace MidaRo.Tests
 	/// One game serves the whole run, as one process runs one game; each test starts from a fresh
 	/// LoadContent, which rebuilds every screen and puts the game back on the intro screen.
 	/// </summary>
-	public class GameHarness : IDisposable
+	public class GameHarness
 	{
 		public Game1 Game;
 		private static Game1 sGame;
@@ -34,10 +34,6 @@ namespace MidaRo.Tests
 				sLoadContent.Invoke(sGame, null);
 			}
 			Game = sGame;
-		}
-
-		public void Dispose()
-		{
 		}
 
 		/// <summary>Moves the mouse to x,y; with a press state other than NONE, clicks there.</summary>
@@ -180,5 +176,12 @@ namespace MidaRo.Tests
 		{
 			return Field<Title>(aScreen, "mTitle").TitleString;
 		}
+	}
+
+	/// <summary>A test class on the shared game; SHORT is the two-round scenario.</summary>
+	public abstract class GameTest
+	{
+		protected const string SHORT = "Short Haul to Chartres";
+		protected readonly GameHarness mH = new GameHarness();
 	}
 }

@@ -7,16 +7,8 @@ using Xunit;
 
 namespace MidaRo.Tests
 {
-	public class MapTests : IDisposable
+	public class MapTests : GameTest
 	{
-		private const string SHORT = "Short Haul to Chartres";
-		private readonly GameHarness mH = new GameHarness();
-
-		public void Dispose()
-		{
-			mH.Dispose();
-		}
-
 		[Fact]
 		public void NewScenarioListsChoosesStartsAndCancels()
 		{

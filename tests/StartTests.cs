@@ -6,15 +6,8 @@ using Xunit;
 
 namespace MidaRo.Tests
 {
-	public class StartTests : IDisposable
+	public class StartTests : GameTest
 	{
-		private readonly GameHarness mH = new GameHarness();
-
-		public void Dispose()
-		{
-			mH.Dispose();
-		}
-
 		[Fact]
 		public void StartsOnIntroWithEverythingLoaded()
 		{

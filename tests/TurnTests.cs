@@ -8,16 +8,8 @@ using Xunit;
 
 namespace MidaRo.Tests
 {
-	public class TurnTests : IDisposable
+	public class TurnTests : GameTest
 	{
-		private const string SHORT = "Short Haul to Chartres";
-		private readonly GameHarness mH = new GameHarness();
-
-		public void Dispose()
-		{
-			mH.Dispose();
-		}
-
 		private static MainDisplayUnit Convoy()
 		{
 			for (int i = 0; i < Utility.mMduList.GetCount(); i++)
