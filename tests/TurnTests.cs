@@ -127,26 +127,18 @@ namespace MidaRo.Tests
 			Assert.Equal(Utility.GameScreen.MAIN, Utility.mCurrentScreen);
 		}
 
-		[Fact]
-		public void BuildUpgradesDepotOncePerTurn()
+		[Theory]
+		[InlineData("build", "Chartres Dump", Unit.SType.D_SOURCE)]
+		[InlineData("downgrade", "Le Mans Railhead", Unit.SType.D_DEPOT)]
+		public void BuildAndDowngradeChangeTheDepotOncePerTurn(string aCommand, string aDepot, Unit.SType aBecomes)
 		{
 			mH.StartScenario(SHORT);
-			MainDisplayUnit depot = Utility.mMduList.GetUnitName("Chartres Dump");
-			mH.Click(GameHarness.At("Chartres Dump"));
-			mH.Menu("build");
+			MainDisplayUnit depot = Utility.mMduList.GetUnitName(aDepot);
+			mH.Click(GameHarness.At(aDepot));
+			mH.Menu(aCommand);
 			Assert.True(Utility.mWorkingValues.EngineerUsed);
 			Assert.False(Utility.mMenuBar.GetHeader("Build").Header.IsActive);
-			Assert.True(mH.RunUntil(() => depot.SubType == Unit.SType.D_SOURCE, 20));
-		}
-
-		[Fact]
-		public void DowngradeTurnsSourceBackToDepot()
-		{
-			mH.StartScenario(SHORT);
-			MainDisplayUnit source = Utility.mMduList.GetUnitName("Le Mans Railhead");
-			mH.Click(GameHarness.At("Le Mans Railhead"));
-			mH.Menu("downgrade");
-			Assert.True(mH.RunUntil(() => source.SubType == Unit.SType.D_DEPOT, 20));
+			Assert.True(mH.RunUntil(() => depot.SubType == aBecomes, 20));
 		}
 	}
 }
