@@ -40,8 +40,7 @@ namespace MidaRo.Tests
 		public void Mouse(int x, int y, Utility.MousePressState aMps = Utility.MousePressState.NONE)
 		{
 			Utility.mouseStatePrevious = Utility.mouseStateCurrent;
-			Utility.mouseStateCurrent = new MouseState(x, y, Utility.mouseStatePrevious.ScrollWheelValue,
-				ButtonState.Released, ButtonState.Released, ButtonState.Released, ButtonState.Released, ButtonState.Released);
+			Utility.mouseStateCurrent = Released(x, y, Utility.mouseStatePrevious.ScrollWheelValue);
 			Game.GetMouseArea(out SurfaceItem area, out int newX, out int newY);
 			if (Utility.mCurrentArea != area || Utility.mCurrentX != newX || Utility.mCurrentY != newY)
 			{
@@ -51,6 +50,13 @@ namespace MidaRo.Tests
 			{
 				Call("HandleMouseClick", aMps);
 			}
+		}
+
+		/// <summary>The mouse at x,y with no button held.</summary>
+		private static MouseState Released(int x, int y, int aWheel)
+		{
+			return new MouseState(x, y, aWheel, ButtonState.Released, ButtonState.Released,
+				ButtonState.Released, ButtonState.Released, ButtonState.Released);
 		}
 
 		/// <summary>Calls one of Game1's private input handlers, as its Update does.</summary>
@@ -102,8 +108,7 @@ namespace MidaRo.Tests
 				for (int x = 0; x < ScreenDimensions.mClientWidth; x += 3)
 				{
 					// the main screen reads the map area from the live state
-					Utility.mouseStateCurrent = new MouseState(x, y, 0, ButtonState.Released,
-						ButtonState.Released, ButtonState.Released, ButtonState.Released, ButtonState.Released);
+					Utility.mouseStateCurrent = Released(x, y, 0);
 					SurfaceItem area = aScreen.GetMouseArea(Utility.mouseStateCurrent, out int nx, out int ny);
 					if (area != null && area.NameValue == aSurface && (aIndex == int.MinValue || nx == aIndex))
 					{

@@ -22,7 +22,7 @@ namespace MidaRo.Tests
 			return null;
 		}
 
-		private static int Amount(MainDisplayUnit aUnit, SquadronList aList, string aClass)
+		private static int Amount(SquadronList aList, string aClass)
 		{
 			Squadron sq = aList.GetUnitClass(aClass);
 			return sq == null ? 0 : sq.CurAmt;
@@ -33,7 +33,7 @@ namespace MidaRo.Tests
 		{
 			mH.StartScenario(SHORT);
 			MainDisplayUnit depot = Utility.mMduList.GetUnitName("Chartres Dump");
-			int food = Amount(depot, depot.CargoList, "Food");
+			int food = Amount(depot.CargoList, "Food");
 			int trucks = Utility.mWorkingValues.TrucksAvail;
 
 			mH.Orders("Chartres Dump", "5th Infantry Division");
@@ -43,7 +43,7 @@ namespace MidaRo.Tests
 			mH.Click(mH.Find(Utility.mOrderScreen, "cancelbutton"));
 			Assert.Equal(Utility.GameScreen.MAIN, Utility.mCurrentScreen);
 			Assert.Null(Convoy());
-			Assert.Equal(food, Amount(depot, depot.CargoList, "Food"));
+			Assert.Equal(food, Amount(depot.CargoList, "Food"));
 
 			mH.Orders("Chartres Dump", "5th Infantry Division");
 			lines = GameHarness.Field<CommodityList>(Utility.mOrderScreen, "mCommodityList");
@@ -60,11 +60,11 @@ namespace MidaRo.Tests
 
 			MainDisplayUnit convoy = Convoy();
 			Assert.Equal(Utility.GameScreen.MAIN, Utility.mCurrentScreen);
-			Assert.Equal(40, Amount(convoy, convoy.CargoList, "Food"));
-			Assert.Equal(25, Amount(convoy, convoy.CargoList, "Fuel"));
+			Assert.Equal(40, Amount(convoy.CargoList, "Food"));
+			Assert.Equal(25, Amount(convoy.CargoList, "Fuel"));
 			Assert.Equal(2, convoy.PushFlags);
 			Assert.Equal(trucks - used, Utility.mWorkingValues.TrucksAvail);
-			Assert.Equal(food - 40, Amount(depot, depot.CargoList, "Food"));
+			Assert.Equal(food - 40, Amount(depot.CargoList, "Food"));
 
 			mH.Click(GameHarness.At(convoy.Name));
 			mH.Click(mH.Find(Utility.mMainScreen, MainScreen.IDENTUNIT_SURFACE, IdentUnitSidebar.B_ORDERS));
@@ -82,7 +82,7 @@ namespace MidaRo.Tests
 			mH.Click(mH.Find(Utility.mOrderScreen, "p100button"));
 			mH.Click(mH.Find(Utility.mOrderScreen, "okbutton"));
 			MainDisplayUnit inf = Utility.mMduList.GetUnitName("5th Infantry Division");
-			int fuel = Amount(inf, inf.EquipmentList, "Fuel");
+			int fuel = Amount(inf.EquipmentList, "Fuel");
 
 			mH.Menu("endturn");
 			HashSet<WorkingValues.TurnPhase> phases = new HashSet<WorkingValues.TurnPhase>();
@@ -101,7 +101,7 @@ namespace MidaRo.Tests
 			Assert.Contains(Player.SideColor.RED, sides);
 			Assert.Equal(WorkingValues.Weather.STORM, Utility.mWorkingValues.WeatherValue);
 			Assert.Null(Convoy());
-			Assert.True(Amount(inf, inf.EquipmentList, "Fuel") > fuel);
+			Assert.True(Amount(inf.EquipmentList, "Fuel") > fuel);
 			Assert.Contains(Utility.mAllList.GetCurPlayer().MessageL, m => m.Contains(" attacks "));
 		}
 
