@@ -15,7 +15,7 @@
   </Parameters>
   <AllianceListValue>
     <AllList>
-      <Alliance><Name>Western</Name><DisplayName>Western Allies</DisplayName><AllNum>1</AllNum><PlList><TheList><Player><Side>YELLOW</Side><Name>Red Ball Express</Name><DisplayName>Red Ball Express</DisplayName><Owner>h</Owner><Ai>NORMAL</Ai></Player><Player><Side>WHITE</Side><Name>US Army</Name><DisplayName>US Army</DisplayName><Owner>c</Owner><Ai>NORMAL</Ai></Player></TheList><CurIdx>0</CurIdx></PlList><HumanMember>true</HumanMember></Alliance>
+      <Alliance><Name>Western</Name><DisplayName>Western Allies</DisplayName><AllNum>1</AllNum><PlList><TheList><Player><Side>YELLOW</Side><Name>Supply Convoys</Name><DisplayName>Supply Convoys</DisplayName><Owner>h</Owner><Ai>NORMAL</Ai></Player><Player><Side>WHITE</Side><Name>US Army</Name><DisplayName>US Army</DisplayName><Owner>c</Owner><Ai>NORMAL</Ai></Player></TheList><CurIdx>0</CurIdx></PlList><HumanMember>true</HumanMember></Alliance>
       <Alliance><Name>Axis</Name><DisplayName>Axis</DisplayName><AllNum>2</AllNum><PlList><TheList><Player><Side>RED</Side><Name>Wehrmacht</Name><DisplayName>Wehrmacht</DisplayName><Owner>c</Owner><Ai>NORMAL</Ai></Player></TheList><CurIdx>0</CurIdx></PlList><HumanMember>false</HumanMember></Alliance>
     </AllList>
     <CurIdx>0</CurIdx>
