@@ -138,9 +138,15 @@ namespace MidaRo.Tests
 			Game.RunOneFrame();
 			if (aPastReport)
 			{
-				Click(Find(Utility.mMessageScreen, "startbutton"));
-				Game.RunOneFrame();
+				PassReport();
 			}
+		}
+
+		/// <summary>OK on the turn report, and one frame for the map to take over.</summary>
+		public void PassReport()
+		{
+			Click(Find(Utility.mMessageScreen, "startbutton"));
+			Game.RunOneFrame();
 		}
 
 		/// <summary>Runs frames until aDone holds or aSeconds pass; returns aDone.</summary>

@@ -68,8 +68,7 @@ namespace MidaRo.Tests
 			Save("older");
 			File.SetLastWriteTime("./Scenarios/older.sav", DateTime.Now.AddDays(-1));
 			EndTurn();
-			mH.Click(mH.Find(Utility.mMessageScreen, "startbutton"));
-			mH.Game.RunOneFrame();
+			mH.PassReport();
 			int trucks = Utility.mWorkingValues.TrucksAvail;
 			int units = Utility.mMduList.GetCount();
 			Save("newer");
@@ -95,8 +94,7 @@ namespace MidaRo.Tests
 		{
 			mH.StartScenario(SHORT);
 			EndTurn();
-			mH.Click(mH.Find(Utility.mMessageScreen, "startbutton"));
-			mH.Game.RunOneFrame();
+			mH.PassReport();
 			mH.Menu("endturn");
 			Assert.True(mH.RunUntil(() => Utility.mCurrentScreen == Utility.GameScreen.VICTORY));
 			Assert.Equal('d', GameHarness.Field<char>(Utility.mVictoryScreen, "mVictoryType"));

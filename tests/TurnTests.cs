@@ -12,14 +12,7 @@ namespace MidaRo.Tests
 	{
 		private static MainDisplayUnit Convoy()
 		{
-			for (int i = 0; i < Utility.mMduList.GetCount(); i++)
-			{
-				if (Utility.mMduList.GetItem(i).Type == Unit.UType.CONVOY)
-				{
-					return Utility.mMduList.GetItem(i);
-				}
-			}
-			return null;
+			return Utility.mMduList.TheList.Find(u => u.Type == Unit.UType.CONVOY);
 		}
 
 		private static int Amount(SquadronList aList, string aClass)
@@ -113,8 +106,7 @@ namespace MidaRo.Tests
 			Player human = Utility.mAllList.GetCurPlayer();
 			Assert.Contains(human.MessageL, m => m.Contains("Only two rounds"));
 			Assert.Contains(human.MessageL, m => m.Contains("new trucks arrived"));
-			mH.Click(mH.Find(Utility.mMessageScreen, "startbutton"));
-			mH.Game.RunOneFrame();
+			mH.PassReport();
 			Assert.Equal(WorkingValues.TurnPhase.ORDERS, Utility.mWorkingValues.TurnPhaseValue);
 
 			// one convoy accident is counted in the report's summary
