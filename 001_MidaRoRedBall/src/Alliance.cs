@@ -137,6 +137,7 @@ namespace MidaRo.RedBall
                 mPlList = null;
             }
             mHumanMember = from.mHumanMember;
+            mSysOwned = from.mSysOwned;
         }
         #endregion
 
