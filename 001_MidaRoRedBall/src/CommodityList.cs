@@ -643,9 +643,9 @@ namespace MidaRo.RedBall
 
         public CommodityLine GetCurCommodityLine()
         {
-            // A negative mCurIdx, such as the initial -1, is not caught here, and GetItem does not
-            // check for it either.
-            if (mCurIdx >= mComList.Count)
+            // A negative mCurIdx, such as the initial -1, is caught here, since GetItem does not
+            // check for it.
+            if (mCurIdx < 0 || mCurIdx >= mComList.Count)
             {
                 return null;
             }
