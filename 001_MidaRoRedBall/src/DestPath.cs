@@ -208,7 +208,11 @@ namespace MidaRo.RedBall {
             // The destination is resolved once and passed along, so the waypoint list is built
             // against a fixed point even when the waypoint refers to a unit.
             IntPoint aFinalResolved = aFinal.ResolveLocation(aUnitList);
-            logger.Trace("BuildHexlistFromDestination:1.5: aFinal resolved to " + aFinalResolved.ToString());
+            logger.Trace("BuildHexlistFromDestination:1.5: aFinal resolved to " + IntPoint.ToStringP(aFinalResolved));
+            if (aFinalResolved == null) {
+                logger.Info("BuildHexlistFromDestination: Can't resolve destination '" + WaypointItem.ToStringP(aFinal) + "'");
+                return false;
+            }
             if (!BuildWaypointListFromDestination(aCurrent, aFinal, aFinalResolved)) {
                 logger.Info("BuildHexlistFromDestination: Failed to generate waypoints to '" + WaypointItem.ToStringP(aFinal) + "'");
                 return false;
