@@ -1270,7 +1270,11 @@ mIncludeArrivals = true;
           // This is kept only so that it can be restored after the temporary swap below.
           SquadronList saveOrig = aItem.EquipmentList;
 
-          if (mIncludeArrivals == true)
+          if (!aItem.IsCombat())
+          {
+            // non-combat units have no supply lists built, so they keep their own list
+          }
+          else if (mIncludeArrivals == true)
           {
             // The unit's own equipment list is swapped out for the augmented or the real supply
             // list, so that MinimumNeedList and GetEquipmentItem below read the list the toggle
