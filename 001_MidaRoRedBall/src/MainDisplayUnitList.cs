@@ -71,6 +71,8 @@ namespace MidaRo.RedBall
 			// Removing the selected unit clears the selection.
 			if (itemIdx == mCurIdx)
 				mCurIdx = -1;
+			else if (itemIdx < mCurIdx)
+				mCurIdx--;
 
 			MainDisplayUnit aUnit = GetItem(itemIdx);
 			mTheList.Remove(aUnit);
