@@ -860,6 +860,12 @@ namespace MidaRo.RedBall
 			else
 			{
 				UpdateConvoyFlags();
+				if ( mConvoy == null )
+				{
+					mConvoy = mFromMdu;
+					logger.Error( "RollTheConvoy: Unable to find a depot for Convoy '" + mConvoy.Name + "'" );
+					return;
+				}
 			}
 			// The rush level and movement are applied after loading or flag updates. Movement
 			// comes from GetMovementRate, so it must follow the PushFlags assignment to reflect
@@ -900,7 +906,7 @@ namespace MidaRo.RedBall
 				if ( !mConvoy.SetDestNearestDepot( mMduList ) )
 				{
 					// If no depot can be found for an aborted delivery, mConvoy becomes null, and
-					// RollTheConvoy dereferences it right after this returns.
+					// RollTheConvoy checks for that right after this returns.
 					mConvoy = null;
 				}
 			}
