@@ -566,7 +566,7 @@ public class OverlayList
     mTheList.Clear();
     for (int i = 0; i < aMduList.GetCount(); i++)
       {
-      MainDisplayUnit mdu = Utility.mMduList.GetItem(i);
+      MainDisplayUnit mdu = aMduList.GetItem(i);
       if (mdu != null && mdu.TargetID != -1)
         {
         MainDisplayUnit targ = aMduList.GetUnitID(mdu.TargetID);
