@@ -61,6 +61,7 @@ namespace MidaRo.RedBall
 		}
 
 		public Player(SideColor aSide, string aName, string aOwner, AiType aAi) {
+			Reset();
 			Set(aSide, aName, aOwner, aAi);
 		}
 
