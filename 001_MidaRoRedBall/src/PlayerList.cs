@@ -175,7 +175,7 @@ namespace MidaRo.RedBall
 			{
 				MemoryStream memStream = new MemoryStream();
 				XmlSerializer xmlSerializer = new XmlSerializer(typeof(PlayerList)); 
-				XmlTextWriter xmlTextWriter = new XmlTextWriter(memStream, Encoding.UTF8); 
+				XmlTextWriter xmlTextWriter = new XmlTextWriter(memStream, new UTF8Encoding(false)); 
 				// Output is indented two spaces per level, and the declaration names UTF-8.
 				xmlTextWriter.Formatting = Formatting.Indented; 
 				xmlTextWriter.Indentation = 2; 
@@ -247,8 +247,8 @@ namespace MidaRo.RedBall
 				logger.Info ("Tester: FindSide(RED) failed, returning false");
 				return false;
 			}
-			if (pl2.FindSide (Player.SideColor.RED) >= 0) {
-				logger.Info ("Tester: FindName(RED) succeeded, returning false");
+			if (pl2.FindSide (Player.SideColor.RED) != idx) {
+				logger.Info ("Tester: FindSide(RED) gave a different index, returning false");
 				return false;
 			}
 			if (pl2.RemoveAt(idx) == false) {
