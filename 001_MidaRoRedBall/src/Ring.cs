@@ -126,6 +126,8 @@ namespace MidaRo.RedBall
             for (int i = 0; i < aRange + 1; i++)
             {
                 curR = rilist[i];
+                firstConvoy = null;
+                firstCombat = null;
                 for (int j = 0; j < curR.size(); j++)
                 {
                     getBoardXY(startPoint, curR.get(j), ref x, ref y);
