@@ -224,18 +224,19 @@ namespace MidaRo.RedBall
         }
 
         /// <summary>
-        /// Maps the box's current index straight into mCheckList. An index outside the list gives a
-        /// null choice rather than an exception.
+        /// Maps the box's current index into the entries of mCheckList on mBoardRC. An index outside
+        /// that list gives a null choice rather than an exception.
         /// </summary>
         private void FindSelectedUnit()
         {
-            if (mChooseUnitBox.CurIdx < 0 || mChooseUnitBox.CurIdx >= this.mCheckList.Count)
+            List<MainDisplayUnit> matching = this.mCheckList.Where(m => IntPoint.IsEqual(mBoardRC, m.CurrentRC)).ToList();
+            if (mChooseUnitBox.CurIdx < 0 || mChooseUnitBox.CurIdx >= matching.Count)
             {
                 logger.Info("FindSelectedUnit: CurIdx " + mChooseUnitBox.CurIdx + " is out of range");
                 this.mChosenUnit = null;
                 return;
             }
-            mChosenUnit = mCheckList[mChooseUnitBox.CurIdx];
+            mChosenUnit = matching[mChooseUnitBox.CurIdx];
         }
 
         /// <summary>
