@@ -620,6 +620,7 @@ namespace MidaRo.RedBall
         mCompressedList.Add(from.mCompressedList[i]);
       }
       mCurIdx = from.mCurIdx;
+      mNumTurnsToArrive = from.mNumTurnsToArrive;
     }
 
     public void AddItem(HexItem item)
