@@ -411,10 +411,9 @@ namespace MidaRo.RedBall {
             if (mEquipmentList != null) {
                 equip = "(" + mEquipmentList.GetCount() + ")";
             }
-            // GetLastWaypoint is dereferenced directly, so this needs a path with at least one
-            // waypoint.
+            // A path with no waypoints shows an empty destination.
             sb.Append(aIndent
-                + aHeader + "T: " + mType + ", Sub: " + mSubType + ", CurrentRC=" + mCurrentRC + ", Dest=" + mDestPath.GetLastWaypoint().ToString() + ", UnitID=" + mUnitID + ", Side=" + mSide + "', Cargo Cnt=" + cargo
+                + aHeader + "T: " + mType + ", Sub: " + mSubType + ", CurrentRC=" + mCurrentRC + ", Dest=" + mDestPath.GetLastWaypoint() + ", UnitID=" + mUnitID + ", Side=" + mSide + "', Cargo Cnt=" + cargo
                 + ", Equip Cnt=" + equip + ", IsMoving=" + IsMoving() + ", Supply=" + mSupplyColor + "\r\n");
             return sb.ToString();
         }
@@ -668,8 +667,7 @@ namespace MidaRo.RedBall {
         /// Picks a random index in [0, total) and walks the squadrons, subtracting each CurAmt. The
         /// squadron where the remainder fits loses one item. Example: amounts 5 and 3 with chosen 6
         /// give 6 &gt; 5, leaving remainder 1, so the second squadron loses one. Returns 0 when
-        /// total is 0, because Next(0) yields 0 and the first squadron is still decremented only if
-        /// its CurAmt is at least 0.
+        /// total is 0, because Next(0) yields 0 and every empty squadron is skipped.
         /// </summary>
         internal int Lose1RandomCargo() {
             int totalItemCount = mCargoList.GetTotalItemCount();
@@ -678,13 +676,13 @@ namespace MidaRo.RedBall {
             int i;
             for (i = 0; i < mCargoList.GetCount(); i++) {
                 Squadron curSq = mCargoList.GetItem(i);
-                if (run > curSq.CurAmt) {
+                if (run >= curSq.CurAmt) {
                     run -= curSq.CurAmt;
                 } else {
                     curSq.CurAmt--;
                     return 1;
                 }
-                if (run < 1) {
+                if (run < 0) {
                     break;
                 }
             }
@@ -1680,7 +1678,7 @@ namespace MidaRo.RedBall {
         }
         /// <summary>
         /// Non-combat units and units outside the human alliance always show FULL. When alliances
-        /// are loaded this dereferences both alliance lookups without a null check. Issue flags are
+        /// are loaded, a unit whose side has no alliance counts as outside it. Issue flags are
         /// refreshed only when aSetIssues is true, and otherwise the old flags feed the color.
         /// </summary>
         public void SetOverallStatus(bool aSetIssues) {
@@ -1690,7 +1688,7 @@ namespace MidaRo.RedBall {
             if (Utility.mAllList != null && Utility.mAllList.GetCount() > 0) {
                 Alliance hal = Utility.mAllList.GetHumanAlliance();
                 Alliance oal = Utility.mAllList.GetAllianceFromSide(mSide);
-                humanEnemy = (hal.AllNum != oal.AllNum);
+                humanEnemy = (hal == null || oal == null || hal.AllNum != oal.AllNum);
             }
             if( !IsCombat() || humanEnemy) {
                 mSupplyColor = Unit.SupplyColor.FULL;
@@ -1966,7 +1964,7 @@ namespace MidaRo.RedBall {
             return cost;
         }
         /// <summary>
-        /// A class missing from equipment fails even when its cost is 0.
+        /// A class missing from equipment fails only when its cost is above 0.
         /// </summary>
         private bool HaveTheseSupplies(SquadronList aSupplyList) {
             int i;
@@ -1974,7 +1972,10 @@ namespace MidaRo.RedBall {
                 Squadron cost = aSupplyList.GetItem(i);
                 Squadron supply = mEquipmentList.GetUnitClass(cost.UnitClass);
                 if (supply == null) {
-                    return false;
+                    if (cost.CurAmt > 0) {
+                        return false;
+                    }
+                    continue;
                 }
                 if (supply.CurAmt < cost.CurAmt) {
                     return false;
