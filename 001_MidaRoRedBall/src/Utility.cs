@@ -347,7 +347,7 @@ namespace MidaRo.RedBall
 
 					default:
 						form++;
-						if (form >= 1024)
+						if (form >= 1023)
 							goto escape;
 						break;
 				}
@@ -712,7 +712,7 @@ namespace MidaRo.RedBall
 		public static void SaveToScenario(ScenParam sp, EventList evl, Scenario aScenario)
 		{
 			logger.Info("SaveToScenario:1: start");
-			aScenario.MiscVarsValue = mWorkingValues;
+			aScenario.MiscVarsValue = new WorkingValues(mWorkingValues);
 			// A save taken during ORDERS is marked ORDERS_S.
 			if (aScenario.MiscVarsValue.TurnPhaseValue == WorkingValues.TurnPhase.ORDERS)
 				aScenario.MiscVarsValue.TurnPhaseValue = WorkingValues.TurnPhase.ORDERS_S;
