@@ -40,6 +40,7 @@ namespace MidaRo.QuadaTor
         public int Width { get { return mScreenArea.Width; } }
         public int Height { get { return mScreenArea.Height; } }
 
+        [XmlIgnore]
         public Texture2D Tx 
         {
             get { return mTx; }
@@ -545,7 +546,7 @@ namespace MidaRo.QuadaTor
             RotateStretchDraw(aSpriteBatch, CurIdx, aRotation, aScale);
         }
         /// <summary>
-        /// aScale is an integer factor, so 2 doubles the size; the origin is half the scaled size.
+        /// aScale is an integer factor, so 2 doubles the size; the origin is the centre of the source frame.
         /// </summary>
         public void RotateStretchDraw(SpriteBatch aSpriteBatch, int aIdx, float aRotation, int aScale)
         {
@@ -561,7 +562,7 @@ namespace MidaRo.QuadaTor
 
             aSpriteBatch.Draw(mTx, new Rectangle(mScreenArea.X, mScreenArea.Y, mScreenArea.Width * aScale, mScreenArea.Height * aScale), 
                                         lSrcRect, Color.White, aRotation,
-                                        new Vector2((mScreenArea.Width * aScale) / 2, (mScreenArea.Height * aScale) / 2),
+                                        new Vector2(lSrcRect.Width / 2, lSrcRect.Height / 2),
                                         SpriteEffects.None, 0);
         }
 
