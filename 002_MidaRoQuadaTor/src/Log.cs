@@ -177,12 +177,14 @@ namespace MidaRo.QuadaTor
             // A null file name keeps whatever file is already set.
             if (fileName != null) _fileName = fileName;
             Write(debugText, debugLevel);
+            _fileName = FILE_NAME;
         }
 
         public static void Write(string debugText, String fileName)
         {
             if (fileName != null) _fileName = fileName;
             Write(debugText);
+            _fileName = FILE_NAME;
         }
 
 		public static void WriteLine(string debugText)
@@ -202,11 +204,13 @@ namespace MidaRo.QuadaTor
         {
             if (fileName != null) _fileName = fileName;
             WriteLine(debugText, debugLevel);
+            _fileName = FILE_NAME;
         }
         public static void WriteLine(string debugText, String fileName)
         {
             if (fileName != null) _fileName = fileName;
             WriteLine(debugText);
+            _fileName = FILE_NAME;
         }
 
 		public static void Indent()
