@@ -19,6 +19,19 @@ namespace MidaRo.QuadaTor
 
         public static string CLASS_NAME = typeof(MyGraphics).ToString();
 
+        // Shared one-pixel white texture, tinted at draw time.
+        private static Texture2D mWhitePixel;
+
+        private static Texture2D GetWhitePixel(GraphicsDevice aDevice)
+        {
+            if (mWhitePixel == null || mWhitePixel.IsDisposed || mWhitePixel.GraphicsDevice != aDevice)
+            {
+                mWhitePixel = new Texture2D(aDevice, 1, 1);
+                mWhitePixel.SetData(new[] { Color.White });
+            }
+            return mWhitePixel;
+        }
+
         /// <summary>
         /// Always returns true; pixels are returned row-major, index = y * width + x.
         /// </summary>
@@ -316,14 +329,13 @@ namespace MidaRo.QuadaTor
 
         /// <summary>
         /// Stretches a one-pixel texture into a line aLen long and 1 pixel thick, rotated about its
-        /// start point. A new texture is made on every call.
+        /// start point. A shared texture is reused on every call.
         /// </summary>
         static public void DrawAngledLine(SpriteBatch aSpriteBatch, Color aColor, int aX, int aY, int aLen, float aRotation)
         {
-            Texture2D rect = new Texture2D(aSpriteBatch.GraphicsDevice, 1, 1);
-            rect.SetData(new[] { aColor });
+            Texture2D rect = GetWhitePixel(aSpriteBatch.GraphicsDevice);
             Rectangle r = new Rectangle(aX, aY, aLen, 1);
-            aSpriteBatch.Draw(rect, r, null, Color.White, aRotation, new Vector2(0, 0), SpriteEffects.None, 0);
+            aSpriteBatch.Draw(rect, r, null, aColor, aRotation, new Vector2(0, 0), SpriteEffects.None, 0);
         }
 
         /// <summary>
@@ -333,13 +345,12 @@ namespace MidaRo.QuadaTor
         static public void DrawRectangle(SpriteBatch aSpriteBatch, Color aColor,
                                         int aX, int aY, int aWidth, int aHeight, int aThickness, float aRotation)
         {
-            Texture2D rect = new Texture2D(aSpriteBatch.GraphicsDevice, 1, 1);
-            rect.SetData(new[] { aColor });
+            Texture2D rect = GetWhitePixel(aSpriteBatch.GraphicsDevice);
 
-            aSpriteBatch.Draw(rect, new Rectangle(aX, aY, aWidth, aThickness), null, Color.White, aRotation, new Vector2(0, 0), SpriteEffects.None, 0);
-            aSpriteBatch.Draw(rect, new Rectangle(aX, aY, aThickness, aHeight), null, Color.White, aRotation, new Vector2(0, 0), SpriteEffects.None, 0);
-            aSpriteBatch.Draw(rect, new Rectangle(aX + aWidth - aThickness, aY, aThickness, aHeight), null, Color.White, aRotation, new Vector2(0, 0), SpriteEffects.None, 0);
-            aSpriteBatch.Draw(rect, new Rectangle(aX, aY + aHeight - aThickness, aWidth, aThickness), null, Color.White, aRotation, new Vector2(0, 0), SpriteEffects.None, 0);
+            aSpriteBatch.Draw(rect, new Rectangle(aX, aY, aWidth, aThickness), null, aColor, aRotation, new Vector2(0, 0), SpriteEffects.None, 0);
+            aSpriteBatch.Draw(rect, new Rectangle(aX, aY, aThickness, aHeight), null, aColor, aRotation, new Vector2(0, 0), SpriteEffects.None, 0);
+            aSpriteBatch.Draw(rect, new Rectangle(aX + aWidth - aThickness, aY, aThickness, aHeight), null, aColor, aRotation, new Vector2(0, 0), SpriteEffects.None, 0);
+            aSpriteBatch.Draw(rect, new Rectangle(aX, aY + aHeight - aThickness, aWidth, aThickness), null, aColor, aRotation, new Vector2(0, 0), SpriteEffects.None, 0);
         }
 
         static public Texture2D ColorToTexture(SpriteBatch aSpriteBatch, Color aColor)
