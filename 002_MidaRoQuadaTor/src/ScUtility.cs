@@ -95,7 +95,11 @@ namespace MidaRo.QuadaTor
             {
                 return true;
             }
-            // Error always passes, even if the logger has it disabled. Fatal and Off never pass.
+            if ((aLevel == LogLevel.Fatal) && aLogger.IsFatalEnabled)
+            {
+                return true;
+            }
+            // Error always passes, even if the logger has it disabled. Off never passes.
             return (aLevel == LogLevel.Error);
         }
     }
