@@ -59,8 +59,8 @@ namespace MidaRo.QuadaTor
         }
 
         /// <summary>
-        /// Error is always accepted whatever the logger's settings. Fatal, Off and any other level
-        /// return false.
+        /// Error is always accepted whatever the logger's settings. Fatal is accepted when enabled.
+        /// Off and any other level return false.
         /// </summary>
         public static bool WithinLoggerLevel(NLog.Logger aLogger, NLog.LogLevel aLevel)
         {
@@ -68,6 +68,7 @@ namespace MidaRo.QuadaTor
             if (aLevel == NLog.LogLevel.Debug && aLogger.IsDebugEnabled) { return true; }
             if (aLevel == NLog.LogLevel.Info && aLogger.IsInfoEnabled) { return true; }
             if (aLevel == NLog.LogLevel.Warn && aLogger.IsWarnEnabled) { return true; }
+            if (aLevel == NLog.LogLevel.Fatal && aLogger.IsFatalEnabled) { return true; }
             if (aLevel == NLog.LogLevel.Error)
             {
                 return true;
