@@ -81,6 +81,7 @@ namespace MidaRo.BribeVan
     }
     // FontValue
     private SpriteFont mFont;
+    [XmlIgnore]
     public SpriteFont FontValue
     {
       get { return mFont; }
