@@ -122,6 +122,9 @@ namespace MidaRo.BribeVan {
       private int MouseInLinks( MouseState aMouseState ) {
          int i;
          PageItem gi;
+         if( mCurHelpPage==null ) {
+            return -1;
+         }
          for( i=0; i<mCurHelpPage.GetCount(); i++ ){
             gi = mCurHelpPage.GetItem( i );
             // Only items with a non-empty Link count; a null Link here throws.
