@@ -20,6 +20,7 @@ namespace MidaRo.BribeVan
         public static string CLASS_NAME = typeof(MyButton).Name;
 
         Texture2D mBorderColor;
+        [XmlIgnore]
         public Texture2D BorderColor
         {
             get { return mBorderColor; }
@@ -27,6 +28,7 @@ namespace MidaRo.BribeVan
         }
 
         Texture2D mInnerColor;
+        [XmlIgnore]
         public Texture2D InnerColor
         {
             get { return mInnerColor; }
@@ -34,6 +36,7 @@ namespace MidaRo.BribeVan
         }
 
         Texture2D mDisabledColor;
+        [XmlIgnore]
         public Texture2D DisabledColor
         {
             get { return mDisabledColor; }
@@ -56,6 +59,7 @@ namespace MidaRo.BribeVan
 
 
         SpriteFont mFont;
+        [XmlIgnore]
         public SpriteFont FontValue
         {
             get { return mFont; }
