@@ -131,6 +131,7 @@ namespace MidaRo.BribeVan {
           mCheckBox = null;
         }
         mRect = from.mRect;
+        mULText = from.mULText;
         mFont = from.mFont;
         mTextColor = from.mTextColor;
       }
