@@ -122,9 +122,9 @@ namespace MidaRo.BribeVan
         {
             try
             {
-                // The serializer is built for SurfaceItem, so the XML holds the public properties
-                // NameValue and ScreenAreaValue.
-                XmlSerializer xs = new XmlSerializer(typeof(SurfaceItem));
+                // The serializer is built for the runtime type, so the XML holds the public properties
+                // NameValue and ScreenAreaValue plus any a derived type adds.
+                XmlSerializer xs = new XmlSerializer(GetType());
                 using (StringWriter sw = new IdLibrary.Utf8StringWriter())
                 {
                     xs.Serialize(sw, this);
@@ -148,7 +148,7 @@ namespace MidaRo.BribeVan
             {
                 try
                 {
-                    XmlSerializer xs = new XmlSerializer(typeof(SurfaceItem));
+                    XmlSerializer xs = new XmlSerializer(GetType());
                     XmlReaderSettings settings = new XmlReaderSettings();
                     // DTDs are refused and no resolver is set, so parsing never loads external
                     // entities.
