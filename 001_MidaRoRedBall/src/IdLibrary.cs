@@ -45,8 +45,9 @@ namespace MidaRo.RedBall {
 			if (aLevel == LogLevel.Debug && logger.IsDebugEnabled) return true;
 			if (aLevel == LogLevel.Info && logger.IsInfoEnabled) return true;
 			if (aLevel == LogLevel.Warn && logger.IsWarnEnabled) return true;
-			// Error is reported as within level even when the logger has Error disabled, and Fatal
-			// or Off always give false.
+			if (aLevel == LogLevel.Fatal && logger.IsFatalEnabled) return true;
+			// Error is reported as within level even when the logger has Error disabled, and Off
+			// always gives false.
 			if (aLevel == LogLevel.Error) return true;
 			return false;
 		}

@@ -912,8 +912,8 @@ namespace MidaRo.RedBall
 			return sb.ToString();
 		}
 		/// <summary>
-		/// Error always counts as enabled whatever the configuration. Fatal and any other level
-		/// count as disabled.
+		/// Error always counts as enabled whatever the configuration, and Fatal when the logger has
+		/// it enabled. Any other level counts as disabled.
 		/// </summary>
 		public static bool WithinLoggerLevel(Logger aLogger, LogLevel aLevel)
 		{
@@ -939,6 +939,11 @@ namespace MidaRo.RedBall
 			}
 			else if (aLevel == LogLevel.Error)
 				return true;
+			else if (aLevel == LogLevel.Fatal)
+			{
+				if (aLogger.IsFatalEnabled)
+					return true;
+			}
 			return false;
 		}
 		public static bool InClientArea(Vector2 aPos)

@@ -76,8 +76,8 @@ namespace MidaRo.QuadaTor
         }
 
         /// <summary>
-        /// Error always passes; Fatal and any other level return false whatever the logger settings
-        /// are.
+        /// Error always passes, and Fatal when the logger has it enabled; any other level returns
+        /// false whatever the logger settings are.
         /// </summary>
         public static bool WithinLoggerLevel(NLog.Logger aLogger, NLog.LogLevel aLevel)
         {
@@ -104,6 +104,11 @@ namespace MidaRo.QuadaTor
             else if (aLevel == NLog.LogLevel.Error)
             {
                 return true;
+            }
+            else if (aLevel == NLog.LogLevel.Fatal)
+            {
+                if (aLogger.IsFatalEnabled)
+                    return true;
             }
  	        return false;
         }
