@@ -95,6 +95,7 @@ namespace MidaRo.RedBall
     /// <summary>
     /// Gets or sets the title font.
     /// </summary>
+    [XmlIgnore]
     public SpriteFont TitleFont
     {
       get { return mTitleFont; }
@@ -106,6 +107,7 @@ namespace MidaRo.RedBall
     /// <summary>
     /// Gets or sets the item font.
     /// </summary>
+    [XmlIgnore]
     public SpriteFont ItemFont
     {
       get { return mItemFont; }

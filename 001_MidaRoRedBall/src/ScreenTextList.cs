@@ -27,6 +27,7 @@ namespace MidaRo.RedBall
 		private Vector2 mTextLoc;
 		private Color mTextColor;
 		private string mDescription;
+		[XmlIgnore]
 		public SpriteFont Font
 		{
 			get { return mFont; }

@@ -49,6 +49,7 @@ namespace MidaRo.QuadaTor
             // recomputes it.
             set { mScreenArea = value;  }
         }
+        [XmlIgnore]
         public Texture2D Tx
         {
             get { return mTx; }

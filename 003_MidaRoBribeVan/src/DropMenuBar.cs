@@ -51,8 +51,11 @@ namespace MidaRo.BribeVan
     //-------------------------------------------------------
     //---------------------------------------------------
 
+    [XmlIgnore]
     public Texture2D BorderColor { set { mBorderColor = value; } get { return mBorderColor; } }
+    [XmlIgnore]
     public Texture2D InnerColor { set { mInnerColor = value; } get { return mInnerColor; } }
+    [XmlIgnore]
     public SpriteFont FontValue { set { mFont = value; } get { return mFont; } }
     public Color TextColor { set { mTextColor = value; } get { return mTextColor; } }
     public List<DropMenuList> TheList { set { mTheList = value; } get { return mTheList; } }

@@ -83,6 +83,7 @@ namespace MidaRo.BribeVan
 #region Accessors & Mutators .....
     // Font
     private SpriteFont mFont;
+    [XmlIgnore]
     public SpriteFont FontValue
     {
       get { return mFont; }

@@ -41,6 +41,7 @@ namespace MidaRo.BribeVan
         private Rectangle mInnerRect;     // how much part of the height is for the items?
         private List<SelectItem> mTheList;
 
+        [XmlIgnore]
         public SpriteFont FontValue { get { return mFont; } set { mFont = value; } }
         public Color TextColor { get { return mTextColor; } set { mTextColor = value; } }
         public Color InactiveColor { get { return mInactiveColor; } set { mInactiveColor = value; } }

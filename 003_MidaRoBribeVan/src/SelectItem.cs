@@ -46,6 +46,7 @@ namespace MidaRo.BribeVan {
       set { mRect = value; }
     }
 
+    [XmlIgnore]
     public SpriteFont FontValue {
       get { return mFont; }
       set { mFont = value; }

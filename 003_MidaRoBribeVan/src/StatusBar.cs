@@ -1,4 +1,5 @@
 using System;
+using System.Xml.Serialization;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using MidaRo.QuadaTor;
@@ -23,18 +24,21 @@ namespace MidaRo.BribeVan
         private Vector2 mTextLoc;
 
         // --- Properties ---
+        [XmlIgnore]
         public Texture2D BorderColor
         {
             get { return mBorderColor; }
             set { mBorderColor = value; }
         }
 
+        [XmlIgnore]
         public Texture2D InnerColor
         {
             get { return mInnerColor; }
             set { mInnerColor = value; }
         }
 
+        [XmlIgnore]
         public SpriteFont FontValue
         {
             get { return mFont; }
