@@ -193,7 +193,7 @@ namespace MidaRo.RedBall
                 var MemStream = new MemoryStream();
                 XmlSerializer xs = new
                     XmlSerializer(typeof(AllianceList));
-                XmlTextWriter XmlText = new XmlTextWriter(MemStream, Encoding.UTF8);
+                XmlTextWriter XmlText = new XmlTextWriter(MemStream, new UTF8Encoding(false));
                 XmlText.Formatting = Formatting.Indented;
                 XmlText.Indentation = 2;
                 xs.Serialize(XmlText, this);

@@ -198,7 +198,7 @@ namespace MidaRo.RedBall
                 MemoryStream memoryWriter = new MemoryStream();
                 XmlSerializer serializer
                   = new XmlSerializer(typeof(CommodityList));
-                XmlTextWriter w = new XmlTextWriter(memoryWriter, Encoding.UTF8);
+                XmlTextWriter w = new XmlTextWriter(memoryWriter, new UTF8Encoding(false));
                 w.Formatting = Formatting.Indented;
                 w.Indentation = 2;
 

@@ -179,7 +179,7 @@ namespace MidaRo.RedBall
 
     XmlSerializer xs = new XmlSerializer(typeof(DeftSidebar));
     System.Xml.XmlTextWriter xmlTextWriter = new System.Xml.XmlTextWriter(memoryStream,
-     Encoding.UTF8);
+     new UTF8Encoding(false));
     xmlTextWriter.Formatting = System.Xml.Formatting.Indented;
     xmlTextWriter.Indentation = 2;
 

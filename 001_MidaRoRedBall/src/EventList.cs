@@ -323,7 +323,7 @@ namespace MidaRo.RedBall
                 // XmlSerializer writes the public EvList and CurIdx properties; the private fields
                 // are reached only through them.
                 XmlSerializer s = new XmlSerializer(typeof(EventList));
-                var w = new XmlTextWriter(stream, Encoding.UTF8);
+                var w = new XmlTextWriter(stream, new UTF8Encoding(false));
                 w.Formatting = Formatting.Indented;
                 w.Indentation = 2;
                 s.Serialize(w, this);

@@ -594,7 +594,7 @@ namespace MidaRo.RedBall
         // box, the fonts and the colours. The unit, the lists and the arrivals flag are not
         // written.
         XmlSerializer serializer = new XmlSerializer(typeof(IdentUnitSidebar));
-        XmlTextWriter writer = new XmlTextWriter(stream, Encoding.UTF8);
+        XmlTextWriter writer = new XmlTextWriter(stream, new UTF8Encoding(false));
         writer.Formatting = Formatting.Indented;
         writer.Indentation = 2;
 

@@ -739,7 +739,7 @@ namespace MidaRo.RedBall
 			{
 				MemoryStream ms = new MemoryStream();
 				XmlSerializer xs = new XmlSerializer(typeof(MainDisplayUnit));
-				XmlTextWriter xmlTextWriter = new XmlTextWriter(ms, Encoding.UTF8);
+				XmlTextWriter xmlTextWriter = new XmlTextWriter(ms, new UTF8Encoding(false));
 				xmlTextWriter.Formatting = Formatting.Indented;
 				xmlTextWriter.Indentation = 2;
 				xs.Serialize(xmlTextWriter, this);

@@ -1198,7 +1198,7 @@ namespace MidaRo.RedBall
 				MemoryStream memoryStream = new MemoryStream();
 				// XmlSerializer writes the public TheList and CurIdx properties.
 				XmlSerializer xs = new XmlSerializer(typeof(MainDisplayUnitList));
-				XmlTextWriter xmlTextWriter = new XmlTextWriter(memoryStream, Encoding.UTF8);
+				XmlTextWriter xmlTextWriter = new XmlTextWriter(memoryStream, new UTF8Encoding(false));
 				xmlTextWriter.Formatting = System.Xml.Formatting.Indented;
 				xmlTextWriter.Indentation = 2;
 				xs.Serialize(xmlTextWriter,this);

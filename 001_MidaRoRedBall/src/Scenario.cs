@@ -276,7 +276,7 @@ namespace MidaRo.RedBall
 				MemoryStream sw = new MemoryStream();
 
 				XmlSerializer serializer = new XmlSerializer(typeof(Scenario));
-				XmlTextWriter writer = new XmlTextWriter(sw, System.Text.Encoding.UTF8);
+				XmlTextWriter writer = new XmlTextWriter(sw, new System.Text.UTF8Encoding(false));
 				writer.Formatting = System.Xml.Formatting.Indented;
 				writer.Indentation = 2;
 				serializer.Serialize(writer, this);

@@ -163,7 +163,7 @@ namespace MidaRo.RedBall
 				// XmlSerializer writes the public TheList and CurIdx properties. It also needs the
 				// public parameterless constructor.
 				System.Xml.Serialization.XmlSerializer xs = new System.Xml.Serialization.XmlSerializer(typeof(ScenarioList));
-				System.Xml.XmlTextWriter xmlTextWriter = new System.Xml.XmlTextWriter(memoryStream, System.Text.Encoding.UTF8);
+				System.Xml.XmlTextWriter xmlTextWriter = new System.Xml.XmlTextWriter(memoryStream, new System.Text.UTF8Encoding(false));
 				xmlTextWriter.Formatting = System.Xml.Formatting.Indented;
 				// This indents nicely rather than putting everything at the far left
 				xmlTextWriter.Indentation = 2;

@@ -413,7 +413,7 @@ namespace MidaRo.RedBall
 				MemoryStream memStream = new MemoryStream();
 				XmlSerializer xmlSerializer = new XmlSerializer(typeof(ScreenTextList));
 
-				XmlTextWriter xmlTextWriter = new XmlTextWriter(memStream, Encoding.UTF8);
+				XmlTextWriter xmlTextWriter = new XmlTextWriter(memStream, new UTF8Encoding(false));
                 xmlTextWriter.Formatting = Formatting.Indented;
 				xmlTextWriter.Indentation = 2;
 				xmlSerializer.Serialize(xmlTextWriter, this);

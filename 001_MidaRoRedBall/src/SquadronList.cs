@@ -197,7 +197,7 @@ namespace MidaRo.RedBall
       {
         var stream1 = new MemoryStream();
         var ser = new XmlSerializer(typeof(SquadronList));
-        var writer = new XmlTextWriter(stream1, Encoding.UTF8);
+        var writer = new XmlTextWriter(stream1, new UTF8Encoding(false));
 
         writer.Formatting = Formatting.Indented;
         writer.Indentation = 2;
@@ -841,7 +841,7 @@ namespace MidaRo.RedBall
       {
         var stream1 = new MemoryStream();
         var ser = new XmlSerializer(typeof(HexList));
-        var writer = new XmlTextWriter(stream1, Encoding.UTF8);
+        var writer = new XmlTextWriter(stream1, new UTF8Encoding(false));
 
         writer.Formatting = Formatting.Indented;
         writer.Indentation = 2;

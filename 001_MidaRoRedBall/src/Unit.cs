@@ -1413,7 +1413,7 @@ namespace MidaRo.RedBall {
             try {
                 MemoryStream memStream = new MemoryStream();
                 XmlSerializer serializer = new XmlSerializer( typeof( Unit ) );
-                XmlTextWriter textWriter = new XmlTextWriter( memStream, Encoding.UTF8 );
+                XmlTextWriter textWriter = new XmlTextWriter( memStream, new UTF8Encoding(false) );
                 textWriter.Formatting = Formatting.Indented;
                 textWriter.Indentation = 2;
                 serializer.Serialize( textWriter, this );

@@ -264,7 +264,7 @@ namespace MidaRo.RedBall
     System.IO.MemoryStream memoryStream = new System.IO.MemoryStream();
 
     XmlSerializer 				xs = new XmlSerializer(typeof(UnitClassList));
-    System.Xml.XmlTextWriter 	xmlIO = new System.Xml.XmlTextWriter(memoryStream, Encoding.UTF8);
+    System.Xml.XmlTextWriter 	xmlIO = new System.Xml.XmlTextWriter(memoryStream, new UTF8Encoding(false));
     
     xmlIO.Formatting = System.Xml.Formatting.Indented;
     xmlIO.Indentation = 2;

@@ -275,12 +275,11 @@ namespace MidaRo.RedBall
             {
                 System.IO.MemoryStream ms = new MemoryStream();
                 XmlSerializer aXmlWrite = new XmlSerializer(typeof(WaypointList));
-                XmlTextWriter wrt = new XmlTextWriter(ms, System.Text.Encoding.UTF8);
+                XmlTextWriter wrt = new XmlTextWriter(ms, new System.Text.UTF8Encoding(false));
                 wrt.Formatting = Formatting.Indented;
                 wrt.Indentation = 2;
                 aXmlWrite.Serialize(wrt, this);
-                // The stream starts with the UTF-8 byte order mark written by XmlTextWriter, and
-                // GetString keeps it as a leading character in the returned text.
+                // The writer emits no byte order mark, so FromXML can read the string back.
                 return UTF8ByteArrayToString(((System.IO.MemoryStream)wrt.BaseStream).ToArray());
             }
             catch (Exception e)

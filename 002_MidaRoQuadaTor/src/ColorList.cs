@@ -151,7 +151,7 @@ namespace MidaRo.QuadaTor
                 MemoryStream theStream = new MemoryStream();
 
                 XmlSerializer xs = new XmlSerializer(typeof(ColorList));
-                XmlTextWriter xt = new XmlTextWriter(theStream, System.Text.Encoding.UTF8);
+                XmlTextWriter xt = new XmlTextWriter(theStream, new System.Text.UTF8Encoding(false));
                 xt.Formatting = Formatting.Indented;
                 xt.Indentation = 2;
                 xs.Serialize(xt, this);

@@ -222,14 +222,13 @@ namespace MidaRo.QuadaTor
             {
                 MemoryStream stream1 = new MemoryStream();
                 XmlSerializer xs = new XmlSerializer(typeof(SpriteSheetList));
-                XmlTextWriter writer = new XmlTextWriter(stream1, Encoding.UTF8);
+                XmlTextWriter writer = new XmlTextWriter(stream1, new UTF8Encoding(false));
                 writer.Formatting = Formatting.Indented;
                 writer.Indentation = 2;
                 xs.Serialize(writer, this);
                 // BaseStream is stream1. The writer is not flushed before ToArray is read.
                 MemoryStream stream2 = (MemoryStream)writer.BaseStream;
-                // The byte array may start with the UTF-8 preamble that the writer emitted, and
-                // GetString keeps it as a leading character in the returned string.
+                // The writer emits no byte order mark, so FromXML can read the string back.
                 return UTF8ByteArrayToString(stream2.ToArray());
             }
             catch (Exception e)

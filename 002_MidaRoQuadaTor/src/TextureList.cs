@@ -155,7 +155,7 @@ namespace MidaRo.QuadaTor
             {
                 MemoryStream stream1 = new MemoryStream();
                 XmlSerializer xs = new XmlSerializer(typeof(TextureList));
-                XmlTextWriter writer = new XmlTextWriter(stream1, Encoding.UTF8);
+                XmlTextWriter writer = new XmlTextWriter(stream1, new UTF8Encoding(false));
                 writer.Formatting = Formatting.Indented;
                 writer.Indentation = 2;
                 xs.Serialize(writer, this);

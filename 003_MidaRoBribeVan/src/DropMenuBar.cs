@@ -283,12 +283,11 @@ namespace MidaRo.BribeVan
         // XmlSerializer writes only public read/write properties and public fields, so the lists
         // go through TheList. The textures and font cannot be restored from XML.
         XmlSerializer xs = new XmlSerializer(typeof(DropMenuBar));
-        XmlTextWriter xmlTextWriter = new XmlTextWriter(memoryStream, Encoding.UTF8);
+        XmlTextWriter xmlTextWriter = new XmlTextWriter(memoryStream, new UTF8Encoding(false));
         xmlTextWriter.Formatting = Formatting.Indented;
         xmlTextWriter.Indentation = 2;
         xs.Serialize(xmlTextWriter, this);
-        // The memory stream's bytes may begin with a UTF-8 byte order mark, which the decode keeps
-        // as a leading character of the string.
+        // The writer emits no byte order mark, so FromXML can read the string back.
         string output = UTF8ByteArrayToString(((MemoryStream)xmlTextWriter.BaseStream).ToArray());
         return output;
       }

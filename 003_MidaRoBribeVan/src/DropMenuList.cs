@@ -379,7 +379,7 @@ namespace MidaRo.BribeVan
         XmlSerializer xmlser = new XmlSerializer(typeof(DropMenuList));
 
         // Create an XmlTextWriter using a MemoryStream.
-        XmlTextWriter writer = new XmlTextWriter(stream, Encoding.UTF8);
+        XmlTextWriter writer = new XmlTextWriter(stream, new UTF8Encoding(false));
         writer.Formatting = Formatting.Indented;
         writer.Indentation = 2;
         xmlser.Serialize(writer, this);

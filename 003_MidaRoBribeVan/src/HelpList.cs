@@ -200,9 +200,8 @@ namespace MidaRo.BribeVan {
          try {
             MemoryStream ms = new MemoryStream();
             XmlSerializer xml = new XmlSerializer( typeof( HelpList ) );
-            // The writer emits a UTF-8 preamble into the stream, so the decoded string may begin
-            // with a byte order mark.
-            XmlTextWriter xmlData = new XmlTextWriter( ms, Encoding.UTF8 );
+            // The writer emits no byte order mark, so FromXML can read the string back.
+            XmlTextWriter xmlData = new XmlTextWriter( ms, new UTF8Encoding(false) );
             xmlData.Formatting = Formatting.Indented;
             xmlData.Indentation = 2;
             xml.Serialize( xmlData, this );
@@ -527,7 +526,7 @@ namespace MidaRo.BribeVan {
          try {
             MemoryStream ms = new MemoryStream();
             XmlSerializer xml = new XmlSerializer( typeof( HelpPage ) );
-            XmlTextWriter xmlData = new XmlTextWriter( ms, Encoding.UTF8 );
+            XmlTextWriter xmlData = new XmlTextWriter( ms, new UTF8Encoding(false) );
             xmlData.Formatting = Formatting.Indented;
             xmlData.Indentation = 2;
             xml.Serialize( xmlData, this );

@@ -257,12 +257,11 @@ namespace MidaRo.BribeVan
                 MemoryStream mStream = new MemoryStream();
 
                 XmlSerializer serializer = new XmlSerializer(typeof(MyButton));
-                XmlTextWriter xmlTextWriter = new XmlTextWriter(mStream, Encoding.UTF8);
+                XmlTextWriter xmlTextWriter = new XmlTextWriter(mStream, new UTF8Encoding(false));
                 xmlTextWriter.Formatting = Formatting.Indented;
                 xmlTextWriter.Indentation = 2;
                 serializer.Serialize(xmlTextWriter, this);
-                // The bytes may begin with a UTF-8 byte order mark, and decoding keeps it as a
-                // leading character in the string.
+                // The writer emits no byte order mark, so FromXML can read the string back.
                 return UTF8ByteArrayToString((((MemoryStream)xmlTextWriter.BaseStream).ToArray()));
             }
             catch (Exception ex)

@@ -144,7 +144,7 @@ namespace MidaRo.BribeVan
                 MemoryStream tMS = new MemoryStream();
 
                 XmlSerializer xmls = new XmlSerializer(typeof(MyImageButton));
-                XmlTextWriter xtw = new XmlTextWriter(tMS, Encoding.UTF8);
+                XmlTextWriter xtw = new XmlTextWriter(tMS, new UTF8Encoding(false));
                 xtw.Formatting = System.Xml.Formatting.Indented;
                 xtw.Indentation = 2;
 

@@ -326,7 +326,7 @@ namespace MidaRo.BribeVan
                 MemoryStream tMS = new MemoryStream();
 
                 XmlSerializer xmls = new XmlSerializer(typeof(SelectBox));
-                XmlTextWriter xtw = new XmlTextWriter(tMS, Encoding.UTF8);
+                XmlTextWriter xtw = new XmlTextWriter(tMS, new UTF8Encoding(false));
                 xtw.Formatting = System.Xml.Formatting.Indented;
                 xtw.Indentation = 2;
 

@@ -290,7 +290,7 @@ namespace MidaRo.BribeVan {
         MemoryStream baseStream = new MemoryStream();
         XmlSerializer lSerializer = new XmlSerializer(typeof(SpriteFontList));
 
-        XmlTextWriter xmlWriter = new XmlTextWriter(baseStream, Encoding.UTF8);
+        XmlTextWriter xmlWriter = new XmlTextWriter(baseStream, new UTF8Encoding(false));
         xmlWriter.Formatting = Formatting.Indented;
         xmlWriter.Indentation = 2;
 
