@@ -527,7 +527,7 @@ namespace MidaRo.RedBall
 							{
 								// An arrived unit is removed, and i steps back so that the unit
 								// shifted into slot i is not skipped.
-								mTheList.RemoveAt(i);
+								RemoveId(aUnit.UnitID);
 								i--;
 							}
 						}
@@ -564,7 +564,7 @@ namespace MidaRo.RedBall
 							{
 								// Same removal rule as PerformMoveUpdate: stepping i back keeps
 								// the next unit from being skipped.
-								mTheList.RemoveAt(i);
+								RemoveId(aUnit.UnitID);
 								i--;
 							}
 						}
