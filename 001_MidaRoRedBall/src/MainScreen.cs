@@ -1529,6 +1529,11 @@ namespace MidaRo.RedBall
         private void ConvoyOrders(MainDisplayUnit aFromMdu)
         {
             IntPoint concreteXY = aFromMdu.DestPathValue.GetLastWaypoint().ResolveLocation(Utility.mMduList);
+            if (concreteXY == null)
+            {
+                ErrorBeep("Can't find destination!");
+                return;
+            }
             int mXLoc = concreteXY.X, mYLoc = concreteXY.Y;
             int toPosition;
             toPosition = Utility.mMduList.FindNearestUnit(false, mXLoc, mYLoc, 10);
