@@ -54,6 +54,11 @@ namespace MidaRo.Tests
 			Assert.Equal(Utility.GameScreen.MAIN, Utility.mCurrentScreen);
 			Assert.Equal(18, Utility.mMduList.GetItem(Utility.mMduList.CurIdx).CurrentRC.X);
 			Assert.Equal(16, Utility.mMduList.GetItem(Utility.mMduList.CurIdx).CurrentRC.Y);
+
+			// a unit leaving the list before the selected one leaves the selection where it was
+			MainDisplayUnit chosen = Utility.mMduList.GetItem(Utility.mMduList.CurIdx);
+			Utility.mMduList.RemoveId(Utility.mMduList.GetItem(0).UnitID);
+			Assert.Same(chosen, Utility.mMduList.GetItem(Utility.mMduList.CurIdx));
 		}
 
 		[Fact]

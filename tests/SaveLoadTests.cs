@@ -58,6 +58,8 @@ namespace MidaRo.Tests
 			mH.StartScenario(SHORT);
 			Save("game7");
 			Assert.Equal(Utility.GameScreen.MAIN, Utility.mCurrentScreen);
+			// the save is marked ORDERS_S, the running game stays in ORDERS
+			Assert.Equal(WorkingValues.TurnPhase.ORDERS, Utility.mWorkingValues.TurnPhaseValue);
 			Assert.True(File.Exists("./Scenarios/game7.sav"));
 		}
 
