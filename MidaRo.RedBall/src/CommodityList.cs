@@ -619,7 +619,7 @@ namespace MidaRo.RedBall
                 // Each transfer amount becomes a new squadron with a fresh id, including lines
                 // whose amount is 0. The second argument is passed as a fixed 9999 for every
                 // entry.
-                aCargoList.AddItem(new Squadron(cl.TransAmt, 9999, cl.ComName, aSide, id));
+                aCargoList.AddItem(new Squadron(cl.TransAmt, Squadron.DEFT_MAX, cl.ComName, aSide, id));
             }
         }
 

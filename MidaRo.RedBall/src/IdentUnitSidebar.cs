@@ -1311,7 +1311,7 @@ mIncludeArrivals = true;
             // digits push the columns out of line.
             ScreenTextItem newText = new ScreenTextItem(mItemFont,
                                                         aSquadron.UnitClass.PadRight(14) +
-                                                          " " + aSquadron.CurAmt.ToString().PadLeft(4) + "/" + ((aSquadron.MaxAmt == 9999) ? "-" : aSquadron.MaxAmt.ToString()).PadLeft(4),
+                                                          " " + aSquadron.CurAmt.ToString().PadLeft(4) + "/" + ((aSquadron.MaxAmt == Squadron.DEFT_MAX) ? "-" : aSquadron.MaxAmt.ToString()).PadLeft(4),
                                                         Vector2.Zero,
                                                         GetSupplyColor(aSupplyColor),
                                                         aSquadron.UnitClass
@@ -1352,7 +1352,7 @@ mIncludeArrivals = true;
 
             ScreenTextItem newText = new ScreenTextItem(mItemFont,
                                                         aSquadron.UnitClass.PadRight(14) +
-                                                          " " + aSquadron.CurAmt.ToString().PadLeft(4) + "/" + ((aSquadron.MaxAmt == 9999) ? "-" : aSquadron.MaxAmt.ToString()).PadLeft(4),
+                                                          " " + aSquadron.CurAmt.ToString().PadLeft(4) + "/" + ((aSquadron.MaxAmt == Squadron.DEFT_MAX) ? "-" : aSquadron.MaxAmt.ToString()).PadLeft(4),
                                                         Vector2.Zero,
                                                         GetSupplyColor(aSupplyColor),
                                                         aSquadron.UnitClass

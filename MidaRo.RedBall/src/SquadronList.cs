@@ -401,21 +401,21 @@ namespace MidaRo.RedBall
     public void InitCargoToZero()
     {
       Reset();
-      mTheList.Add(new Squadron(0, 9999, "Ammunition", 
+      mTheList.Add(new Squadron(0, Squadron.DEFT_MAX, "Ammunition", 
                                 Player.SideColor.YELLOW, 1));
-      mTheList.Add(new Squadron(0, 9999, "Entertainment", 
+      mTheList.Add(new Squadron(0, Squadron.DEFT_MAX, "Entertainment", 
                                 Player.SideColor.YELLOW, 1));
-      mTheList.Add(new Squadron(0, 9999, "Food", 
+      mTheList.Add(new Squadron(0, Squadron.DEFT_MAX, "Food", 
                                 Player.SideColor.YELLOW, 1));
-      mTheList.Add(new Squadron(0, 9999, "Fuel", 
+      mTheList.Add(new Squadron(0, Squadron.DEFT_MAX, "Fuel", 
                                 Player.SideColor.YELLOW,1));
-      mTheList.Add(new Squadron(0, 9999, "Medicine", 
+      mTheList.Add(new Squadron(0, Squadron.DEFT_MAX, "Medicine", 
                                 Player.SideColor.YELLOW, 1));
-      mTheList.Add(new Squadron(0, 9999, "Tank Platoon", 
+      mTheList.Add(new Squadron(0, Squadron.DEFT_MAX, "Tank Platoon", 
                                 Player.SideColor.YELLOW, 1));
-      mTheList.Add(new Squadron(0, 9999, "Infantry Squad", 
+      mTheList.Add(new Squadron(0, Squadron.DEFT_MAX, "Infantry Squad", 
                                 Player.SideColor.YELLOW, 1));
-      mTheList.Add(new Squadron(0, 9999, "Artillery Bty", 
+      mTheList.Add(new Squadron(0, Squadron.DEFT_MAX, "Artillery Bty", 
                                 Player.SideColor.YELLOW, 1));
     }
 

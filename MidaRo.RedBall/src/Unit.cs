@@ -884,7 +884,7 @@ namespace MidaRo.RedBall {
                 tank.CurAmt -= percentHeal;
             }
             if (totalMedicine > 0) {
-                aLoss.AddItem(new Squadron(totalMedicine, 9999, "Medicine", mSide, 1));
+                aLoss.AddItem(new Squadron(totalMedicine, Squadron.DEFT_MAX, "Medicine", mSide, 1));
             }
         }
         
@@ -1535,7 +1535,7 @@ namespace MidaRo.RedBall {
             int cargoIdx = FindCargoClass( aUnitClass );
             if( cargoIdx < 0 ) {
                 int newId = Utility.GetNextId();
-                Squadron aCargo = new Squadron( aNumItems, 9999, aUnitClass, mSide, newId );
+                Squadron aCargo = new Squadron( aNumItems, Squadron.DEFT_MAX, aUnitClass, mSide, newId );
                 mCargoList.AddItem( aCargo );
             }else {
                 mCargoList.GetItem(cargoIdx).AddItems(aNumItems);
@@ -1545,7 +1545,7 @@ namespace MidaRo.RedBall {
             int cargoIdx = FindEquipmentClass( aUnitClass );
             if( cargoIdx < 0 ) {
                 int newId = Utility.GetNextId();
-                Squadron aCargo = new Squadron( aNumItems, 9999, aUnitClass, mSide, newId );
+                Squadron aCargo = new Squadron( aNumItems, Squadron.DEFT_MAX, aUnitClass, mSide, newId );
                 mEquipmentList.AddItem( aCargo );
             }else {
                 mEquipmentList.GetItem(cargoIdx).AddItems(aNumItems);
@@ -2031,7 +2031,7 @@ namespace MidaRo.RedBall {
         }
         private void AddEmptyTrucks( int aTruckCnt ) {
             SquadronList aSl = new SquadronList();
-            aSl.AddItem(new Squadron(aTruckCnt, 9999, "Empty Truck", mSide, 99));
+            aSl.AddItem(new Squadron(aTruckCnt, Squadron.DEFT_MAX, "Empty Truck", mSide, 99));
             mEquipmentList.AdjustListItems(aSl);
         }
         private int GetCurAmt() {
