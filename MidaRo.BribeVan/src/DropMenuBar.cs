@@ -411,7 +411,7 @@ namespace MidaRo.BribeVan
     {
       // HEADER and INVALID values are ignored here, and an x index beyond the list throws.
       if (aCurrentX == INVALID || aCurrentX == HEADER || aCurrentY == INVALID) { return; }
-      DropMenuList aList = (DropMenuList)mTheList[aCurrentX];
+      DropMenuList aList = mTheList[aCurrentX];
       aList.ClearExisting(aCurrentY);
     }
     //-------------------------------------------------------
@@ -422,7 +422,7 @@ namespace MidaRo.BribeVan
       for (int ii = 0; ii < mTheList.Count; ii++)
       {
         // tell the list to do the same
-        DropMenuList aList = (DropMenuList)mTheList[ii];
+        DropMenuList aList = mTheList[ii];
         // Passing INVALID asks each list to clear its whole selection state.
         aList.ClearExisting(INVALID);
       }
@@ -435,7 +435,7 @@ namespace MidaRo.BribeVan
     public void NewMouseLoc(int aCurrentX, int aCurrentY)
     {
       if (aCurrentX == INVALID || aCurrentX == HEADER || aCurrentY == INVALID) { return; }
-      DropMenuList aList = (DropMenuList)mTheList[aCurrentX];
+      DropMenuList aList = mTheList[aCurrentX];
       aList.NewMouseLoc(aCurrentY);
     }
     //-------------------------------------------------------
@@ -455,7 +455,7 @@ namespace MidaRo.BribeVan
 
       for (int i = 0; i < mTheList.Count; i++)
       {
-        DropMenuList aList = (DropMenuList)mTheList[i];
+        DropMenuList aList = mTheList[i];
         aList.Draw(gameTime, aSpriteBatch);
       }
 

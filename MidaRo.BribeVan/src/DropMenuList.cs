@@ -330,7 +330,7 @@ namespace MidaRo.BribeVan
       if (mTheList != null)
       {
         for (int i = 0; i < mTheList.Count(); i++)
-          mTheList[i].Logit(indent + "    ", (string)("[" + i + "]:"), lvl);
+          mTheList[i].Logit(indent + "    ", "[" + i + "]:", lvl);
       }
       logger.Log(lvl, indent + "  End of DropMenuList\r\n");
     }
@@ -361,7 +361,7 @@ namespace MidaRo.BribeVan
       if (mTheList != null)
       {
         for (int i = 0; i < mTheList.Count(); i++)
-          mTheList[i].LogitL(indent + "    ", (string)("[" + i + "]:"), lvl);
+          mTheList[i].LogitL(indent + "    ", "[" + i + "]:", lvl);
       }
       logger.Log(lvl, indent + "  End of DropMenuList\r\n");
     }

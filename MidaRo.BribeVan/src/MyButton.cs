@@ -139,7 +139,7 @@ namespace MidaRo.BribeVan
 
             mScreenArea = new Rectangle((int)mLoc.X, (int)mLoc.Y, (int)size.X + 20, (int)size.Y + 10);
 
-            mTextLoc    = new Vector2((int)(mScreenArea.X + 10), (int)(mScreenArea.Y + 5));
+            mTextLoc    = new Vector2(mScreenArea.X + 10, mScreenArea.Y + 5);
         }
 
         /// <summary>

@@ -269,8 +269,8 @@ namespace MidaRo.BribeVan
         /// </summary>
         public void MoveTo(int aX, int aY)
         {
-            mLoc = new Vector2((float)aX, (float)aY);
-            mImSprite.UpLeftPoint = new Vector2((float)aX, (float)aY);
+            mLoc = new Vector2(aX, aY);
+            mImSprite.UpLeftPoint = new Vector2(aX, aY);
             mScreenArea = mImSprite.ScreenArea;
         }
         public override string GetDerivedType()

@@ -177,8 +177,8 @@ namespace MidaRo.QuadaTor
             float nPercentW = 0;
             float nPercentH = 0;
 
-            nPercentW = ((float)size.Width / (float)sourceWidth);
-            nPercentH = ((float)size.Height / (float)sourceHeight);
+            nPercentW = (size.Width / (float)sourceWidth);
+            nPercentH = (size.Height / (float)sourceHeight);
 
             if (nPercentH < nPercentW)
             {
@@ -194,12 +194,12 @@ namespace MidaRo.QuadaTor
             int destHeight = (int)(sourceHeight * nPercent);
 
             Bitmap b = new Bitmap(destWidth, destHeight);
-            Graphics g = Graphics.FromImage((Image)b);
+            Graphics g = Graphics.FromImage(b);
             g.InterpolationMode = System.Drawing.Drawing2D.InterpolationMode.HighQualityBicubic;
             g.DrawImage(imgToResize, 0, 0, destWidth, destHeight);
             g.Dispose();
 
-            return (Image)b;
+            return b;
         }
 
         /// <summary>
@@ -255,7 +255,7 @@ namespace MidaRo.QuadaTor
 
         static public Image BasicResizeImage(Image imgToResize, Size size)
         {
-            return (Image)(new Bitmap(imgToResize, size));
+            return new Bitmap(imgToResize, size);
         }
 
 

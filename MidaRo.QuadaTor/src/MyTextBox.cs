@@ -330,7 +330,7 @@ namespace MidaRo.QuadaTor
                 text = "A";
             }
             Vector2 vector = this.mFont.MeasureString(text);
-            this.mTextLoc = new Vector2((float) (this.mScreenArea.X + 5), this.mScreenArea.Y + ((this.mScreenArea.Height - vector.Y) / 2f));
+            this.mTextLoc = new Vector2(this.mScreenArea.X + 5, this.mScreenArea.Y + ((this.mScreenArea.Height - vector.Y) / 2f));
             if (this.mText.Length < 1)
             {
                 this.mTextAreas = null;

@@ -50,7 +50,7 @@ namespace MidaRo.RedBall
                 {
                     return null;
                 }
-                return (BattleSummaryItem)mTheList[index]; 
+                return mTheList[index]; 
             }
             set
             {
@@ -58,7 +58,7 @@ namespace MidaRo.RedBall
                 {
                     return;
                 }
-                mTheList[index] = (BattleSummaryItem)value; 
+                mTheList[index] = value; 
             }
         }
 
@@ -488,7 +488,7 @@ namespace MidaRo.RedBall
                 {
                     XmlSerializer deserializer = new XmlSerializer(typeof(BattleSummaryList));
                     StringReader mem = new StringReader(xml);
-                    rr = (BattleSummaryList)((BattleSummaryList)deserializer.Deserialize(mem));
+                    rr = (BattleSummaryList)deserializer.Deserialize(mem);
                 }
                 catch (System.Exception ex)
                 {
@@ -795,7 +795,7 @@ namespace MidaRo.RedBall
             }
 
             // Handle enemy casualities:
-            Player enemyPlayer = (Player)Utility.mAllList.GetHumanPlayer();
+            Player enemyPlayer = Utility.mAllList.GetHumanPlayer();
             if (enemyPlayer == null)
             {
                 // Blows up if there is none

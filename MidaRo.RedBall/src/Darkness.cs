@@ -76,7 +76,7 @@ namespace MidaRo.RedBall
 
             // Each darkness level takes a tenth off the base factor. For example, a human side at
             // level 3 gets 1.0 - 0.3 = 0.7.
-            perc = perc - (((double) DarknessLevel) / 10.0);
+            perc = perc - (DarknessLevel / 10.0);
 
             // Alliance 2 at level 7 would get 0.6 - 0.7 = -0.1, so the factor is raised to 0.1.
             if (perc < 0.1)
@@ -96,7 +96,7 @@ namespace MidaRo.RedBall
 
             TimeSpan c = gameTime.TotalGameTime - mTotalGameTime.Value;
             // One level is due per 1500 ms since Restart; 4600 ms gives 3.
-            int newLevel = (int)(c.TotalMilliseconds / (double)INC_LEVEL);
+            int newLevel = (int)(c.TotalMilliseconds / INC_LEVEL);
 
             logger.Trace("CheckIncrement: at " + c.TotalMilliseconds + ", newLevel = " + newLevel 
                          + ", mIncrement=" + mIncrement);

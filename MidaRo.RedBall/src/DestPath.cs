@@ -299,7 +299,7 @@ namespace MidaRo.RedBall {
             if (mHexlist == null || mHexlist.GetCount() < 1) {
                 Create1HexPath(aCurLoc,aName);
             }
-            return (HexItem)mHexlist.GetItem(0);
+            return mHexlist.GetItem(0);
         }
         public HexItem GetLastHex() {
             if (mHexlist == null || mHexlist.GetCount() < 1) { return null; }

@@ -98,7 +98,7 @@ public static bool IsEqual(IntPoint x, IntPoint y)
 public Vector2 ToVector2()
   {
   // Values beyond 2^24 in size lose precision as float, e.g. 16777217 becomes 16777216.
-  return (new Vector2((float)mX, (float)mY));
+  return (new Vector2(mX, mY));
   }//ToVector2>
 #endregion
 }//class IntPoint>

@@ -221,7 +221,7 @@ namespace MidaRo.RedBall {
             int     aWidth = (int)Math.Max(aSize1.X, aSize2.X);
             // This places the two-line "Saved Games" heading 100 pixels to the left of the list,
             // clamped at the screen edge. Example: X=250 with 150-pixel-wide words gives 0.
-            int     istr   = (int)mTitleArea.X - aWidth - 100;
+            int     istr   = mTitleArea.X - aWidth - 100;
             if (istr < 0) {
                 istr = 0;
             }

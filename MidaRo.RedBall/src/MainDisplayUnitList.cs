@@ -277,8 +277,8 @@ namespace MidaRo.RedBall
 				    && aAlliance.AllNum   == unitAlliance.AllNum
 				    && nextUnit.Type      == Unit.UType.DEPOT)
 				{
-					dist                  = Globals.Distance2D((double)aCurrentRC.X, (double)aCurrentRC.Y,
-			            						(double)nextUnit.CurrentRC.X, (double)nextUnit.CurrentRC.Y);
+					dist                  = Globals.Distance2D(aCurrentRC.X, aCurrentRC.Y,
+			            						nextUnit.CurrentRC.X, nextUnit.CurrentRC.Y);
 					logger.Info("FindNearestDepot:2: i="+i+", Name="+nextUnit.Name+", curRC.X="+nextUnit.CurrentRC.X+", curRC.Y="+nextUnit.CurrentRC.Y+", dist="+dist);
 
 					// Strict comparison, so the first depot found wins a tie. A depot 999 or more
@@ -318,8 +318,8 @@ namespace MidaRo.RedBall
 			for (i=0; i<mTheList.Count; i++)
 			{
 				aUnit = mTheList[i];
-				dist  = Globals.Distance2D((double)aCurrentC,         (double)aCurrentR,
-							       (double)aUnit.CurrentRC.X, (double)aUnit.CurrentRC.Y);
+				dist  = Globals.Distance2D(aCurrentC,         aCurrentR,
+							       aUnit.CurrentRC.X, aUnit.CurrentRC.Y);
 				logger.Log(aLevel, "FindNearestUnit:2: i="+i+", Name="+aUnit.Name+", curRC.X="+aUnit.CurrentRC.X+", curRC.Y="+aUnit.CurrentRC.Y+", dist="+dist);
 
 				if (dist < minDistVal)

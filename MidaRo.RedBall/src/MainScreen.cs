@@ -85,19 +85,19 @@ namespace MidaRo.RedBall
             mStatusColor = Color.Black;
             // The status line sits just above the view, one text height plus 5 pixels up. "Statuy"
             // is measured to get a height that includes descenders.
-            mStatusLoc = new Vector2((float) Utility.mViewArea.X, Utility.mViewArea.Y - mStatusFont.MeasureString("Statuy").Y - 5);
+            mStatusLoc = new Vector2(Utility.mViewArea.X, Utility.mViewArea.Y - mStatusFont.MeasureString("Statuy").Y - 5);
 
             mHelpLine1 = "";
             mHelpLine1Font = Utility.mFontList.GetConsolasBoldFont(1);
             lineSize = mHelpLine1Font.MeasureString("Statuy");
-            mHelpLine1Loc = new Vector2((float) Utility.mViewArea.X, Utility.mViewArea.Y + Utility.mViewHeight + 5);
+            mHelpLine1Loc = new Vector2(Utility.mViewArea.X, Utility.mViewArea.Y + Utility.mViewHeight + 5);
 
             mHelpLine2 = "";
             mHelpLine2Font = Utility.mFontList.GetConsolasBoldFont(1);
 
             // The second help line sits below the first, one text height plus a further 5 pixels
             // down.
-            mHelpLine2Loc = new Vector2((float) Utility.mViewArea.X, Utility.mViewArea.Y + Utility.mViewHeight + 10 + lineSize.Y);
+            mHelpLine2Loc = new Vector2(Utility.mViewArea.X, Utility.mViewArea.Y + Utility.mViewHeight + 10 + lineSize.Y);
 
             mStringLog = new NlogStringLog();
             mBattleMarkers = new OverlayList();
@@ -1342,7 +1342,7 @@ namespace MidaRo.RedBall
         /// </summary>
         public void HelpForNearest(int aCurrentX, int aCurrentY)
         {
-            IntPoint boardRC = Utility.ScreenToBoardPos(new Vector2((float)aCurrentX, (float)aCurrentY));
+            IntPoint boardRC = Utility.ScreenToBoardPos(new Vector2(aCurrentX, aCurrentY));
             MainDisplayUnitList unitsHere = Utility.mMduList.GetUnitsAt(boardRC.X, boardRC.Y);
             if (unitsHere == null)
             {
@@ -1567,7 +1567,7 @@ namespace MidaRo.RedBall
         /// </summary>
         public void MouseClickViewPort(int aCurrentX, int aCurrentY, Utility.MousePressState aMps)
         {
-            IntPoint boardPos = Utility.ScreenToBoardPos(new Vector2((float)aCurrentX, (float)aCurrentY));
+            IntPoint boardPos = Utility.ScreenToBoardPos(new Vector2(aCurrentX, aCurrentY));
             int terrainCost;
             if (boardPos.X >= 0) {
                 Hex h = Utility.mHBrd.GetHex (boardPos.Y, boardPos.X);
@@ -1983,8 +1983,8 @@ namespace MidaRo.RedBall
                         Vector2 dispPos = Utility.BoardToScreenPosCentered(mdu.DestPathValue.WaypointListValue.GetItem(i).ResolveLocation(Utility.mMduList));
                         if (Utility.InClientArea (dispPos)) {
                             Texture2D crossTx = Utility.mTextureList.GetTexture2D("crosshair");
-                            dispPos.X = dispPos.X - (float) (crossTx.Width/2);
-                            dispPos.Y = dispPos.Y - (float) (crossTx.Height/2);
+                            dispPos.X = dispPos.X - crossTx.Width / 2;
+                            dispPos.Y = dispPos.Y - crossTx.Height / 2;
                             Rectangle dest = new Rectangle((int) dispPos.X, (int) dispPos.Y,
                                 crossTx.Width, crossTx.Height);
                             aSpriteBatch.Draw(crossTx, dest, Color.White);

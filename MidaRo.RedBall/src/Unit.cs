@@ -602,7 +602,7 @@ namespace MidaRo.RedBall {
             switch (aUType) {
                 case Unit.UType.CONVOY:
                     int retval = TRUCK_SPEED;
-                    retval += (int)((int)aUsePushLevel * 19.8);
+                    retval += (int)(aUsePushLevel * 19.8);
                     if (aUsePushLevel > 1) {
                         retval += 19;
                     }
@@ -709,16 +709,16 @@ namespace MidaRo.RedBall {
 
             if (IsAssault()) {
                 if (aRound == 0) {
-                    power = (int)((double)GetCombatPower() * 3.0);
+                    power = (int)(GetCombatPower() * 3.0);
                 } else if (aRound == 1) {
-                    power = (int)((double)GetCombatPower() * 2.0);
+                    power = (int)(GetCombatPower() * 2.0);
                 } else {
-                    power = (int)((double)GetCombatPower() * 1.4);
+                    power = (int)(GetCombatPower() * 1.4);
                 }
             } else if (aRound == 0) {
-                power = (int)((double)GetCombatPower() * 1.8);
+                power = (int)(GetCombatPower() * 1.8);
             } else {
-                power = (int)((double)GetCombatPower() * 1.4);
+                power = (int)(GetCombatPower() * 1.4);
             }
             return power;
         }
@@ -798,9 +798,9 @@ namespace MidaRo.RedBall {
             int infPower = infCur * INF_POWER;
             int artyPower = artyCur * ARTY_POWER;
 
-            double tankFrac = (double)tankPower * 1.0 / power;
-            double infFrac = (double)infPower * 1.0 / power;
-            double artyFrac = (double)artyPower * 1.0 / power;
+            double tankFrac = tankPower * 1.0 / power;
+            double infFrac = infPower * 1.0 / power;
+            double artyFrac = artyPower * 1.0 / power;
             int tankDamage = (int)(aDamagePoints * tankFrac + 0.5);
             int infDamage = (int)(aDamagePoints * infFrac + 0.5);
             int artyDamage = (int)(aDamagePoints * artyFrac + 0.5);
@@ -1751,8 +1751,8 @@ namespace MidaRo.RedBall {
             }
             int max = ammo.MaxAmt;
             if (ammo.MaxAmt == 0) max = 1;
-            if ((double)ammo.CurAmt / (double)max < 0.50) return 1;
-            if ((double)ammo.CurAmt / (double)max < 0.75) return 2;
+            if (ammo.CurAmt / (double)max < 0.50) return 1;
+            if (ammo.CurAmt / (double)max < 0.75) return 2;
             return 3;
         }
         /// <summary>
@@ -1878,17 +1878,17 @@ namespace MidaRo.RedBall {
             if (tank != null) {
                 tankAmt = tank.CurAmt;
             }
-            double tankCost = (double)tankAmt / tankDiv;
+            double tankCost = tankAmt / tankDiv;
             int infAmt = 0;
             if (inf != null) {
                 infAmt = inf.CurAmt;
             }
-            double infCost = (double)infAmt / infDiv;
+            double infCost = infAmt / infDiv;
             int artyAmt = 0;
             if (arty != null) {
                 artyAmt = arty.CurAmt;
             }
-            double artyCost = (double)artyAmt / artyDiv;
+            double artyCost = artyAmt / artyDiv;
             int cost = (int)(tankCost + infCost + artyCost);
             logger.Debug("GetUnitCost: Unit '" + mName + "' has " + (tankAmt + infAmt + artyAmt) + " troops, " + aArea + " cost = " + cost);
             return cost;

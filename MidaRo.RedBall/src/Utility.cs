@@ -969,7 +969,7 @@ namespace MidaRo.RedBall
 			if (aDisplayFlag == true)
 			{
 				DrawRushFlag(aPushFlags, aLoc, aSpriteBatch);
-				adjustFlag = (int)50;
+				adjustFlag = 50;
 			}
 
 			// Only exactly 1 is singular. 0 reads "0 turns".
@@ -983,7 +983,7 @@ namespace MidaRo.RedBall
 			// against the redflag1 height, whatever flag was picked. Example: height 40 and text
 			// 20 give y+10.
 			Vector2 newLoc = new Vector2(aLoc.X + adjustFlag,
-				aLoc.Y + ((float)mTextureList.GetTexture2D("redflag1").Height - origV2.Y) / 2.0f);
+				aLoc.Y + (mTextureList.GetTexture2D("redflag1").Height - origV2.Y) / 2.0f);
 			aSpriteBatch.DrawString(aFont, str, newLoc, aTextColor);
 		}
 		/// <summary>
