@@ -16,7 +16,8 @@ namespace MidaRo.RedBall
 {
  /// <summary>
  /// Sidebar that shows the two-line game title centred in BorderBox. Only font, text colour and box
- /// are copied, and only text colour and box are serialized. The title strings are built by PlacePieces, and Draw needs them.
+ /// are copied, and only text colour and box are serialized. The title strings are built by
+ /// PlacePieces, and Draw needs them.
  /// </summary>
  [Serializable]
  public class DeftSidebar
