@@ -26,6 +26,10 @@ namespace MidaRo.Tests
 			Assert.Equal(12, Utility.oringl.Count());
 			Assert.Equal(4, Utility.mHelpList.GetCount());
 			Assert.Equal(8, Utility.mPtList.GetCount());
+			// the font list keeps its names through a file
+			SpriteFontList fonts = new SpriteFontList();
+			Assert.True(Utility.mFontList.WriteFile("lists.xml") && fonts.ReadFile("lists.xml"));
+			Assert.Equal(Utility.mFontList.FindContentName("Arial12Bold"), fonts.FindContentName("Arial12Bold"));
 		}
 
 		[Fact]

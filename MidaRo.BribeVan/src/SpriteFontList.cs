@@ -34,27 +34,23 @@ namespace MidaRo.BribeVan {
     private static Logger logger = LogManager.GetCurrentClassLogger();
 
     /// <summary>
-    /// All public properties are XML-ignored.
+    /// The names, size and weight are written to XML; the SpriteFont is not.
     /// </summary>
-    [XmlIgnoreAttribute()]
     public string FontName {
       get { return mFontName; }
       set { mFontName = value; }
     }
 
-    [XmlIgnoreAttribute()]
     public string ContentName {
       get { return mContentName; }
       set { mContentName = value; }
     }
 
-    [XmlIgnoreAttribute()]
     public int SizeValue {
       get { return mSize; }
       set { mSize = value; }
     }
 
-    [XmlIgnoreAttribute()]
     public bool IsBold {
       get { return mIsBold; }
       set { mIsBold = value; }
