@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using MidaRo.BribeVan;
+using MidaRo.QuadaTor;
 using MidaRo.RedBall;
 using Xunit;
 
@@ -26,10 +27,13 @@ namespace MidaRo.Tests
 			Assert.Equal(12, Utility.oringl.Count());
 			Assert.Equal(4, Utility.mHelpList.GetCount());
 			Assert.Equal(8, Utility.mPtList.GetCount());
-			// the font list keeps its names through a file
+			// the font and texture lists keep their names through a file
 			SpriteFontList fonts = new SpriteFontList();
 			Assert.True(Utility.mFontList.WriteFile("lists.xml") && fonts.ReadFile("lists.xml"));
 			Assert.Equal(Utility.mFontList.FindContentName("Arial12Bold"), fonts.FindContentName("Arial12Bold"));
+			TextureList textures = new TextureList();
+			Assert.True(Utility.mTextureList.WriteFile("lists.xml") && textures.ReadFile("lists.xml"));
+			Assert.NotNull(textures.GetContentName("introscreen"));
 		}
 
 		[Fact]

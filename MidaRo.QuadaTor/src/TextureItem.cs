@@ -8,9 +8,8 @@ using Microsoft.Xna.Framework.Graphics;
 namespace MidaRo.QuadaTor
 {
     /// <summary>
-    /// Texture loaded through an XNA ContentManager. ContentName and TextureValue are marked
-    /// XmlIgnore, and the other fields are private, so XML output carries none of this item's
-    /// state.
+    /// Texture loaded through an XNA ContentManager. XML output carries only ContentName:
+    /// TextureValue is marked XmlIgnore, and the other fields are private.
     /// </summary>
     [Serializable]
     public class TextureItem
@@ -21,7 +20,6 @@ namespace MidaRo.QuadaTor
         private ContentManager mCM;						// the Content Manager to set things up
         private string mDirectory;						// the name of the parent directory
         private string mContentName;
-        [XmlIgnore]
         public string ContentName
         {
             get { return mContentName; }

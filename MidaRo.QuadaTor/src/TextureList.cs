@@ -177,8 +177,8 @@ namespace MidaRo.QuadaTor
         }
 
         /// <summary>
-        /// After deserializing it reloads the textures. Because items lose their fields in XML,
-        /// they come back with empty names and null textures.
+        /// After deserializing it reloads the textures. Items keep their names, but the XML holds no
+        /// directory or ContentManager, so their textures come back null.
         /// </summary>
         public TextureList FromXML(string xml)
         {
